@@ -316,7 +316,7 @@ public class GameController : BaseControl
 
             // A value of 100 marks a successful upload, so the result screen follows it after a
             // short delay.
-            if (tData.value == 100f)
+            if (tData.value != null && (float)tData.value == 100f)
             {
                 Invoke("ShowResult", 0.3f);
             }
@@ -487,14 +487,14 @@ public class GameController : BaseControl
         // Flag is cleared in the callback for every outcome.
         m_bIsApiRunning = true;
 
-        ApiTaskHelper.doUpdateFightResult( new ApiTaskHelper.CallbackDelegate(OnUpdateFightResultDone), _TotalScore, strEnemiesKilled, DataManager.GetInstance().m_strBBGToken );
+        ApiTaskHelper.doUpdateFightResult( new ApiTaskHelper.CallbackDelegate(OnUpdateFightResultDone), _TotalScore, strEnemiesKilled, DataManager.GetInstance().m_strFENTATRAToken );
     }
 
     void OnUpdateFightResultDone(ApiTaskHelper.API_STATE state, string resultString)
     {
         m_bIsApiRunning = false;
 
-        if( state == ApiTaskHelper.API_STATE.API_STATE_OK )
+        if( state == ApiTaskHelper.API_STATE.API_STATE_SUCCESS )
         {
             if (DataManager.IsDebugMode)
 			    print("OnUpdateFightResult " + resultString);

@@ -127,7 +127,7 @@ public class LoadingController : BaseControl
     {
         m_eRetryState = RETRY_STATE.RETRY_GET_ENEMY_LIST;
 
-        if (state == ApiTaskHelper.API_STATE.API_STATE_DONE)
+        if (state == ApiTaskHelper.API_STATE.API_STATE_SUCCESS)
         {
             if (DataManager.IsDebugMode)
                 print("OnGetEnemyListDone " + resultString);

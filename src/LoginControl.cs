@@ -1187,7 +1187,7 @@ public class LoginControl : BaseControl
 				{
 					if((float)msgData.value == 10f)
 					{
-						m_iDownLoadAssetIdx = 0;
+						m_iDownLoadAssetIdx = -1;
 						m_eLoadAssetsState = LOAD_ASSETS_STATE.ASSETS_LOAD_LOCAL_BEGIN;
 					}
 					else if((float)msgData.value == 100f)

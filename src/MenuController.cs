@@ -212,7 +212,7 @@ public class MenuController : BaseControl {
 	/// </summary>
 	private void OnFBBindDone(ApiTaskHelper.API_STATE state, string resultString) {
 		m_bIsApiRunning = false;
-		if (state == ApiTaskHelper.API_STATE.API_STATE_FINISH) {
+		if (state == ApiTaskHelper.API_STATE.API_STATE_SUCCESS) {
 			//Success
 			if (DataManager.IsDebugMode) print("OnFBBindDone " + resultString);
 			MessageData data = new MessageData();

@@ -129,7 +129,7 @@ public class RankingManager : BaseControl {
 	}
 
 	private void OnGetRecordDone(ApiTaskHelper.API_STATE state, string resultString) {
-		if (state == ApiTaskHelper.API_STATE.API_STATE_FINISH) {
+		if (state == ApiTaskHelper.API_STATE.API_STATE_SUCCESS) {
 			//Success
 			if (DataManager.IsDebugMode) print("OnGetRecordDone " + resultString);
 			MessageData data = new MessageData();
@@ -436,7 +436,7 @@ public class RankingManager : BaseControl {
 
 	private void OnFBBindDone(ApiTaskHelper.API_STATE state, string resultString) {
 		m_bIsApiRunning = false;
-		if (state == ApiTaskHelper.API_STATE.API_STATE_FINISH) {
+		if (state == ApiTaskHelper.API_STATE.API_STATE_SUCCESS) {
 			//Success
 			if (DataManager.IsDebugMode) print("OnFBBindDone " + resultString);
 			MessageData data = new MessageData();

@@ -1,0 +1,85 @@
+// Helpers for the tests: the server stand-in in this process and the example host's scenes, run
+// frame by frame as a player would.
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+static class Play
+{
+	static GameServer s_Server;
+
+	/// <summary>The player's data folder; one path for all tests, emptied by Start(fresh).</summary>
+	public static readonly string PlayerData = Path.Combine(Path.GetTempPath(), "game-tests", "player");
+	public static readonly string ServerData = Path.Combine(Path.GetTempPath(), "game-tests", "server");
+
+	public static GameServer Server { get { return s_Server; } }
+
+	/// <summary>Starts the server stand-in on port 80, with its state kept unless fresh.</summary>
+	public static void StartServer(bool fresh, string appver = null)
+	{
+		StopServer();
+		if (fresh && Directory.Exists(ServerData)) Directory.Delete(ServerData, true);
+		s_Server = new GameServer(ServerData, 80, appver);
+		s_Server.Start();
+	}
+
+	public static void StopServer()
+	{
+		if (s_Server != null) s_Server.Stop();
+		s_Server = null;
+	}
+
+	/// <summary>Starts the game as the host does, with an empty data folder when fresh.</summary>
+	public static void Start(bool fresh)
+	{
+		if (fresh && Directory.Exists(PlayerData)) Directory.Delete(PlayerData, true);
+		Program.FrameSleepMilliseconds = 1;
+		Program.Start(Program.RepositoryRoot(), PlayerData);
+	}
+
+	/// <summary>Runs frames until the condition holds; false when it has not after the seconds of game time and of real time.</summary>
+	public static bool Until(Func<bool> condition, float seconds = 20)
+	{
+		System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+		for (int i = 0; i < seconds * 30 || watch.Elapsed.TotalSeconds < seconds; i++)
+		{
+			if (condition()) return true;
+			Program.Frames(1);
+		}
+		return condition();
+	}
+
+	public static void Do(string command)
+	{
+		string result = Program.Command(command);
+		Assert.True(result == string.Empty, command + ": " + result);
+	}
+
+	public static GameObject Find(string name) { return GameObject.Find(name); }
+
+	public static string Text(string name) { return Find(name).GetComponent<UILabel>().text; }
+
+	public static string SpriteName(string name) { return Find(name).GetComponent<UISprite>().spriteName; }
+
+	public static void InScene(string scene, float seconds = 20)
+	{
+		Assert.True(Until(() => Host.SceneName == scene, seconds), "expected " + scene + ", in " + Host.SceneName);
+		Program.Frames(2);
+	}
+
+	/// <summary>A new guest from an empty data folder, logged in and in the menu.</summary>
+	public static void GuestInMenu(bool freshServer = true)
+	{
+		if (freshServer || s_Server == null) StartServer(freshServer);
+		Start(true);
+		Assert.True(Until(() => Find("GuestLoginButton") != null));
+		Do("tap GuestLoginButton");
+		Do("tap RightButton");
+		Do("tap RightButton");
+		Do("tap RightButton");
+		InScene("MenuScene");
+	}
+}
