@@ -173,11 +173,14 @@ public static class Program
 		if (sprite != null) sb.Append(" sprite=").Append(sprite.spriteName).Append(sprite.enabled ? string.Empty : " (hidden)");
 		UITexture texture = go.GetComponent<UITexture>();
 		if (texture != null) sb.Append(" texture=").Append(texture.mainTexture != null ? texture.mainTexture.name : "none").Append(texture.enabled ? string.Empty : " (hidden)");
+		UI2DSprite sprite2D = go.GetComponent<UI2DSprite>();
+		if (sprite2D != null && sprite2D.sprite2D != null) sb.Append(" sprite=").Append(sprite2D.sprite2D.name);
 		UIWidget widget = go.GetComponent<UIWidget>();
 		if (widget != null && widget.alpha != 1f) sb.Append(" alpha=").Append(widget.alpha.ToString("0.00", CultureInfo.InvariantCulture));
 		LoadingBarController bar = go.GetComponent<LoadingBarController>();
 		if (bar != null) sb.Append(" progress=").Append(bar.LoadingProgress);
-		sb.Append('\n');
+		Vector3 p = go.transform.position / Build.PixelToWorld;
+		sb.Append(" at ").Append(((int)Math.Round(p.x)).ToString()).Append(',').Append(((int)Math.Round(p.y)).ToString()).Append('\n');
 		foreach (Transform child in go.transform)
 		{
 			if (child.gameObject.activeSelf) Describe(child.gameObject, depth + 1, sb);

@@ -150,6 +150,12 @@ static class Scenes
 		script.ShakePower = 0.02f;
 		script.ShakeDelay = 0.05f;
 		Texture(Obj("RedLayer", damage), "UI_damage_red").enabled = false;
+		foreach (float y in new[] { 1150f, -1150f })
+		{
+			GameObject edge = Obj("ObjectDestroyer", world, 0, y);
+			edge.AddComponent<ObjectDestroyer>();
+			Box(edge, 1400, 200, true);
+		}
 		GameObject strip = Obj("WalkingStrip", root, 0, -700);
 		strip.AddComponent<MovingDetectScript>();
 		Box(strip, 1080, 400, false);
@@ -264,12 +270,6 @@ static class Scenes
 		GameObject cloudEnd = Obj("CloudDestroyer", world, 800, 800);
 		cloudEnd.AddComponent<CloudDestroyer>();
 		Box(cloudEnd, 100, 400, true);
-		foreach (float y in new[] { 1150f, -1150f })
-		{
-			GameObject edge = Obj("ObjectDestroyer", world, 0, y);
-			edge.AddComponent<ObjectDestroyer>();
-			Box(edge, 1400, 200, true);
-		}
 		GameObject band = Obj("SpecialBulletDetect", world, 0, -400);
 		band.AddComponent<SpecialBulletDetect>();
 		Box(band, 1400, 40, true);

@@ -22,6 +22,12 @@ static class Play
 	{
 		StopServer();
 		if (fresh && Directory.Exists(ServerData)) Directory.Delete(ServerData, true);
+		using (System.Net.Sockets.TcpClient probe = new System.Net.Sockets.TcpClient())
+		{
+			try { probe.Connect("127.0.0.1", 80); }
+			catch (System.Net.Sockets.SocketException) { probe.Close(); }
+			if (probe.Connected) throw new InvalidOperationException("another program holds port 80");
+		}
 		s_Server = new GameServer(ServerData, 80, appver);
 		s_Server.Start();
 	}
