@@ -3,7 +3,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-static class Build
+public static class Build
 {
 	/// <summary>Pixels to world units of the UI root: the screen's 1920 pixels span 2 units.</summary>
 	public const float PixelToWorld = 2f / 1920f;
