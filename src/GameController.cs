@@ -844,8 +844,8 @@ public class GameController : BaseControl
         Vector3 vEnemyPos = (Vector3)passObject[1];
 
         // Add run count
-        m_DictAddKill["en000"]++;
-        m_DictContinueKill["en000"]++;
+        m_DictAddRun["en000"]++;
+        m_DictContinueRun["en000"]++;
 
         if (m_DictAddRun.ContainsKey(strEnemyCode))
         {
@@ -867,19 +867,18 @@ public class GameController : BaseControl
         m_strLastEnemyRun = strEnemyCode;
 
         // Enemy generate
-        foreach (string strCode in m_DictAddKill.Keys)
+        foreach (string strCode in m_DictAddRun.Keys)
         {
-            if (m_DictAddKill[strCode] <= 0)
+            if (m_DictAddRun[strCode] <= 0)
                 continue;
-            // Middle "1" selects escape conditions; the counts tested are the kill dictionaries,
-            // which also include escapes through "en000".
+            // Middle "1" selects escape conditions, tested against the run counts.
             string strKey = "1_1_" + strCode;
             if (m_EGenerateData.ContainsKey(strKey))
             {
                 List<ConditionData> eConditions = m_EGenerateData[strKey];
                 foreach (ConditionData data in eConditions)
                 {
-                    if (data.m_iAmount > 0 && m_DictAddKill[strCode] > 0 && (m_DictAddKill[strCode] % data.m_iAmount == 0))
+                    if (data.m_iAmount > 0 && m_DictAddRun[strCode] > 0 && (m_DictAddRun[strCode] % data.m_iAmount == 0))
                     {
                         DataManager.GetInstance().m_DictConditionSatisfy[data.m_strConditionCode] = true;
 
@@ -896,9 +895,9 @@ public class GameController : BaseControl
             }
         }
 
-        foreach (string strCode in m_DictContinueKill.Keys)
+        foreach (string strCode in m_DictContinueRun.Keys)
         {
-            if (m_DictContinueKill[strCode] <= 0)
+            if (m_DictContinueRun[strCode] <= 0)
                 continue;
             string strKey = "0_1_" + strCode;
             if (m_EGenerateData.ContainsKey(strKey))
@@ -906,7 +905,7 @@ public class GameController : BaseControl
                 List<ConditionData> eConditions = m_EGenerateData[strKey];
                 foreach (ConditionData data in eConditions)
                 {
-                    if (data.m_iAmount > 0 && m_DictContinueKill[strCode] > 0 && (m_DictContinueKill[strCode] % data.m_iAmount == 0))
+                    if (data.m_iAmount > 0 && m_DictContinueRun[strCode] > 0 && (m_DictContinueRun[strCode] % data.m_iAmount == 0))
                     {
                         DataManager.GetInstance().m_DictConditionSatisfy[data.m_strConditionCode] = true;
 

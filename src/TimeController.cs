@@ -47,9 +47,9 @@ public class TimeController : MonoBehaviour
 			|| ((!DataManager.GetInstance().m_bIsDay && (!"B".Equals(data.m_strAppearTime)))
 				||("A".Equals(data.m_strAppearTime))))
 			{
-				// Positive keys are seconds elapsed; negative keys encode time left, matched later
-				// as current minus total.
-				int time = (data.m_iTimePass > 0)?data.m_iTimePass:-data.m_iTimeLeft;
+				// Positive keys are seconds left, matched against the remaining time; negative keys
+				// encode seconds passed, matched later as current minus total.
+				int time = (data.m_iTimePass > 0)?-data.m_iTimePass:data.m_iTimeLeft;
 
 				if(!m_TGenerateData.ContainsKey(time))
 				{
@@ -108,7 +108,7 @@ public class TimeController : MonoBehaviour
 							m_EnemyGenerator.SendMessage("GenerateConditionData", data.m_strConditionCode);
 						}
 					}
-					// Removes only the positive key; entries found by the time-left key stay in
+					// Removes only the positive key; entries found by the time-passed key stay in
 					// the dictionary.
 					m_TGenerateData.Remove(_CurrentGameTime);
 				}

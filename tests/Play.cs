@@ -88,4 +88,14 @@ static class Play
 		Do("tap RightButton");
 		InScene("MenuScene");
 	}
+
+	/// <summary>A new guest's first play: the story, the tips skipped, the loading screen, then the round.</summary>
+	public static void ToRound()
+	{
+		GuestInMenu();
+		Do("tap PlayButton");
+		InScene("TipsScene", 60);
+		Do("tap SkipButton");
+		InScene("InGameScene");
+	}
 }
