@@ -125,7 +125,7 @@ public class RankingManager : BaseControl {
 
 		// The friends ranking also needs the Facebook access token, so it only works after a
 		// Facebook login.
-		ApiTaskHelper.doGetFriendsRecord(OnGetRecordDone, page, DataManager.GetInstance().m_strFENTATRAToken, DataManager.GetInstance().m_strFBAccessToken);
+		ApiTaskHelper.doGetFriendsRecord(OnGetRecordDone, page, DataManager.GetInstance().m_strFENTATRAToken, FB.AccessToken);
 	}
 
 	private void OnGetRecordDone(ApiTaskHelper.API_STATE state, string resultString) {

@@ -20,7 +20,7 @@ public class RoundTests
 	static float PlayerX() { return Play.Find("OMIPlayer").transform.position.x / Build.PixelToWorld; }
 
 	/// <summary>Walks under the nearest alien that is up, until the round ends.</summary>
-	static void Hunt()
+	public static void Hunt()
 	{
 		Assert.True(Play.Until(() =>
 		{

@@ -270,6 +270,7 @@ public class GameServer
 			case "/get_world_record.php":
 				return Ranking(member, Board(member, false), page);
 			case "/get_fb_record.php":
+				if (member.fb_token == null || member.fb_token != Field(form, "access_token")) return Error("not linked to this Facebook account");
 				return Ranking(member, Board(member, true), page);
 		}
 		return Error("unknown page " + path);
