@@ -34,6 +34,7 @@ public class RoundTests
 			Program.Frames(5);
 			return Play.Find("GameResult(Clone)") != null;
 		}, 90));
+		Program.Frames(2);
 	}
 
 	[Fact]
