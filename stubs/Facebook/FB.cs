@@ -9,11 +9,9 @@ public delegate void FacebookDelegate(FBResult result);
 public class FBResult
 {
 	public string Error { get; private set; }
-	public string Text { get; private set; }
 
-	public FBResult(string text, string error)
+	public FBResult(string error)
 	{
-		Text = text;
 		Error = error;
 	}
 }
@@ -43,7 +41,7 @@ public static class FB
 		IsLoggedIn = error == null && !cancel;
 		AccessToken = IsLoggedIn ? "fb-" + SystemInfo.deviceUniqueIdentifier : string.Empty;
 		Debug.Log("[facebook] login " + (error != null ? "error" : cancel ? "cancelled" : "ok"));
-		if (callback != null) callback(new FBResult(IsLoggedIn ? "{\"access_token\":\"" + AccessToken + "\"}" : string.Empty, error));
+		if (callback != null) callback(new FBResult(error));
 	}
 
 	/// <summary>For tests: the next Login is cancelled by the user, or fails with the error.</summary>

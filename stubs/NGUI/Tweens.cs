@@ -8,7 +8,6 @@ public abstract class UITweener : MonoBehaviour
 	public enum Style
 	{
 		Once,
-		Loop,
 		PingPong
 	}
 
@@ -30,8 +29,7 @@ public abstract class UITweener : MonoBehaviour
 	{
 		float delta = ignoreTimeScale ? Time.unscaledDeltaTime : Time.deltaTime;
 		mFactor += duration > 0f ? mDirection * delta / duration : mDirection;
-		if (style == Style.Loop && mFactor > 1f) mFactor -= 1f;
-		else if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
+		if (style == Style.PingPong && (mFactor > 1f || mFactor < 0f))
 		{
 			mFactor = Mathf.Clamp01(mFactor);
 			mDirection = -mDirection;

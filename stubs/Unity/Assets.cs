@@ -80,7 +80,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_Task.IsCompleted; } }
 		public float progress { get { return isDone ? 1f : 0.5f; } }
-		public string url { get { return m_Url; } }
 
 		public string error
 		{

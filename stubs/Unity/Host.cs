@@ -344,7 +344,7 @@ namespace UnityEngine
 		}
 
 		/// <summary>Calls the method on every MonoBehaviour of the object that has it; false when none has.</summary>
-		internal static bool Deliver(GameObject go, string name, object value, bool includeDisabled)
+		internal static bool Deliver(GameObject go, string name, object value)
 		{
 			bool received = false;
 			foreach (Component c in go.m_Components.ToArray())
@@ -519,8 +519,8 @@ namespace UnityEngine
 			s_Overlaps = now;
 			foreach (Collider[] pair in entered)
 			{
-				if (!pair[0].m_Destroyed && pair[0].gameObject.activeInHierarchy) Deliver(pair[0].gameObject, "OnTriggerEnter", pair[1], true);
-				if (!pair[1].m_Destroyed && pair[1].gameObject.activeInHierarchy) Deliver(pair[1].gameObject, "OnTriggerEnter", pair[0], true);
+				if (!pair[0].m_Destroyed && pair[0].gameObject.activeInHierarchy) Deliver(pair[0].gameObject, "OnTriggerEnter", pair[1]);
+				if (!pair[1].m_Destroyed && pair[1].gameObject.activeInHierarchy) Deliver(pair[1].gameObject, "OnTriggerEnter", pair[0]);
 			}
 		}
 

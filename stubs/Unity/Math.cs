@@ -64,7 +64,6 @@ namespace UnityEngine
 			if (d < 1e-10f) return 0f;
 			return (float)(Math.Acos(Mathf.Clamp(Dot(from, to) / d, -1f, 1f)) * 180.0 / Math.PI);
 		}
-		public static float Distance(Vector3 a, Vector3 b) { return (a - b).magnitude; }
 
 		public override bool Equals(object other)
 		{
@@ -92,7 +91,6 @@ namespace UnityEngine
 		public float xMax { get { return width < 0 ? x : x + width; } }
 		public float yMin { get { return height < 0 ? y + height : y; } }
 		public float yMax { get { return height < 0 ? y : y + height; } }
-		public Vector2 size { get { return new Vector2(width, height); } }
 
 		public bool Contains(Vector2 p) { return p.x >= xMin && p.x < xMax && p.y >= yMin && p.y < yMax; }
 		public bool Contains(Vector3 p) { return Contains(new Vector2(p.x, p.y)); }
@@ -119,12 +117,10 @@ namespace UnityEngine
 	{
 		public static float Abs(float f) { return Math.Abs(f); }
 		public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
-		public static int FloorToInt(float f) { return (int)Math.Floor(f); }
 		public static float Clamp(float v, float min, float max) { return v < min ? min : (v > max ? max : v); }
 		public static float Clamp01(float v) { return Clamp(v, 0f, 1f); }
 		public static float Lerp(float a, float b, float t) { return a + (b - a) * Clamp01(t); }
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static float Min(float a, float b) { return a < b ? a : b; }
 	}
 
 	public static class Random
@@ -142,7 +138,5 @@ namespace UnityEngine
 		{
 			return min + (float)s_Random.NextDouble() * (max - min);
 		}
-
-		public static void InitState(int seed) { s_Random = new System.Random(seed); }
 	}
 }

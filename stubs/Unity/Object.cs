@@ -57,8 +57,6 @@ namespace UnityEngine
 
 		public static void DestroyObject(Object obj) { Destroy(obj); }
 
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
-
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (!IsNull(obj)) Host.DestroyNow(obj);
@@ -178,7 +176,7 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value)
 		{
 			if (!activeInHierarchy) return;
-			if (!Host.Deliver(this, methodName, value, true))
+			if (!Host.Deliver(this, methodName, value))
 			{
 				Debug.LogError("SendMessage " + methodName + " has no receiver! (" + name + ")");
 			}
@@ -189,7 +187,7 @@ namespace UnityEngine
 		public void BroadcastMessage(string methodName, object value)
 		{
 			if (!activeInHierarchy) return;
-			Host.Deliver(this, methodName, value, true);
+			Host.Deliver(this, methodName, value);
 			foreach (Transform child in m_Transform.m_Children.ToArray())
 			{
 				child.gameObject.BroadcastMessage(methodName, value);
@@ -237,8 +235,6 @@ namespace UnityEngine
 		public T[] GetComponents<T>() where T : class { return m_GameObject.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() where T : class { return m_GameObject.GetComponentInChildren<T>(); }
 		public T GetComponentInParent<T>() where T : class { return m_GameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value) { m_GameObject.SendMessage(methodName, value); }
-		public void BroadcastMessage(string methodName) { m_GameObject.BroadcastMessage(methodName); }
 	}
 
 	public class Behaviour : Component
