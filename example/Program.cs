@@ -168,7 +168,7 @@ public static class Program
 	{
 		sb.Append(new string(' ', depth * 2)).Append(go.name);
 		UILabel label = go.GetComponent<UILabel>();
-		if (label != null) sb.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"');
+		if (label != null) sb.Append(" text=\"").Append(label.text.Replace("\n", "\\n")).Append('"').Append(label.enabled ? string.Empty : " (hidden)");
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null) sb.Append(" sprite=").Append(sprite.spriteName).Append(sprite.enabled ? string.Empty : " (hidden)");
 		UITexture texture = go.GetComponent<UITexture>();
