@@ -184,12 +184,7 @@ static class Prefabs
 		go.AddComponent<AudioSource>();
 		GameObject block = Obj(ice ? "IceObject" : "DizzyObject", go);
 		Sprite(block, ice ? "Effect_ice_01" : "Effect_dizzy_01", 250, 300);
-		GameObject bar = Obj("TimeBar", go, 0, -200);
-		Sprite(bar, "UI_trap_timebar", 200, 20);
-		TweenScale scale = Tween<TweenScale>(bar, 5, false);
-		scale.from = Vector3.one;
-		scale.to = new Vector3(0, 1, 1);
-		scale.ignoreTimeScale = false;
+		GameObject bar = TimeBar(go, -200, "UI_trap_timebar");
 		if (ice)
 		{
 			IceTrap trap = go.AddComponent<IceTrap>();
@@ -212,18 +207,25 @@ static class Prefabs
 		return go;
 	}
 
+	/// <summary>A trap's or the shield's "TimeBar": a sprite whose scale runs 1 to 0 in game time once played.</summary>
+	static GameObject TimeBar(GameObject parent, float y, string spriteName)
+	{
+		GameObject bar = Obj("TimeBar", parent, 0, y);
+		Sprite(bar, spriteName, 200, 20);
+		TweenScale scale = Tween<TweenScale>(bar, 5, false);
+		scale.from = Vector3.one;
+		scale.to = new Vector3(0, 1, 1);
+		scale.ignoreTimeScale = false;
+		return bar;
+	}
+
 	static GameObject Shield()
 	{
 		GameObject go = Obj("ef004", null);
 		InvincibleScript shield = go.AddComponent<InvincibleScript>();
 		shield.RemainTime = 5;
 		shield.DefaultSound = Clip("shield");
-		shield.TimeBar = Obj("TimeBar", go, 0, -220);
-		Sprite(shield.TimeBar, "UI_shield_timebar", 200, 20);
-		TweenScale scale = Tween<TweenScale>(shield.TimeBar, 5, false);
-		scale.from = Vector3.one;
-		scale.to = new Vector3(0, 1, 1);
-		scale.ignoreTimeScale = false;
+		shield.TimeBar = TimeBar(go, -220, "UI_shield_timebar");
 		go.AddComponent<AudioSource>();
 		Sprite(go, "Effect_shield", 360, 400);
 		Box(go, 360, 400, true);

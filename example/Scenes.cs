@@ -53,11 +53,12 @@ static class Scenes
 	static void Loading()
 	{
 		GameObject root = Root("UI Root");
-		root.AddComponent<LoadingController>().LoadingTime = 3;
+		LoadingController loading = root.AddComponent<LoadingController>();
+		loading.LoadingTime = 3;
 		LoadingBar(root);
 		Label("HintLabel", root, 0, 200);
 		Label("PreLabel", root, 0, -2000);
-		GameObject screen = Button("LoadingButton", root, root.GetComponent<LoadingController>(), "PressLoading");
+		GameObject screen = Button("LoadingButton", root, loading, "PressLoading");
 		screen.GetComponent<UISprite>().width = 1080;
 		screen.GetComponent<UISprite>().height = 1920;
 	}
@@ -132,7 +133,7 @@ static class Scenes
 	}
 
 	/// <summary>What TipsScene and InGameScene share: background, world, player, props, missiles, damage layer and walking strip.</summary>
-	static GameObject World(GameObject root, MonoBehaviour controller)
+	static GameObject World(GameObject root)
 	{
 		Texture(Obj("BGTexture", root), "BG_night");
 		GameObject world = Obj("GameWorld", root);
@@ -189,7 +190,7 @@ static class Scenes
 		TipsController tips = gc.AddComponent<TipsController>();
 		tips.googleAnalytics = Analytics(root);
 		tips.DayTexture = new Texture2D { name = "BG_day" };
-		World(root, tips);
+		World(root);
 		Label("TipContent", root, 0, -300);
 		Button("TipNext", root, tips, "NextState", 350, -400);
 		GameObject hand = Obj("TipHand", root);
@@ -218,7 +219,7 @@ static class Scenes
 		game.ComboTimeGap = 1;
 		game.BackgoundAudioClip = Clip("music");
 		game.ShowResultAudioClip = Clip("result");
-		GameObject world = World(root, game);
+		GameObject world = World(root);
 		Sprite(Obj("GameCounter", root), "UI_start_01", 300, 300);
 		GameObject hint = Obj("GameHint", root);
 		Sprite(hint, "UI_start", 600, 200).enabled = false;

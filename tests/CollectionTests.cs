@@ -1,6 +1,5 @@
 // Issue 13: the collection screen: every alien with its collected flag, the share collected, the
 // description, and NEW marks shown once.
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -71,12 +70,7 @@ public class CollectionTests
 		string[] ids = Enumerable.Range(1, 12).Select(i => "en" + i.ToString("000")).ToArray();
 		foreach (int n in new[] { 1, 6, 12 })
 		{
-			Play.StopServer();
-			string path = Path.Combine(Play.ServerData, "state.json");
-			JsonNode state = JsonNode.Parse(File.ReadAllText(path));
-			state["accounts"][0]["collected"] = new JsonArray(ids.Take(n).Select(id => (JsonNode)id).ToArray());
-			File.WriteAllText(path, state.ToJsonString());
-			Play.StartServer(false);
+			Play.EditServerState(state => state["accounts"][0]["collected"] = new JsonArray(ids.Take(n).Select(id => (JsonNode)id).ToArray()));
 			Open();
 			string[] shown = new[] { "num1", "num2", "num3" }.Where(d => Play.Find(d).GetComponent<UISprite>().enabled).Select(Play.SpriteName).ToArray();
 			string[] expected = n == 1 ? new[] { "UI_number_08" } : n == 6 ? new[] { "UI_number_05", "UI_number_00" } : new[] { "UI_number_01", "UI_number_00", "UI_number_00" };

@@ -14,12 +14,6 @@ using Xunit;
 
 public class LoginTests
 {
-	static JsonNode ServerFile(string name)
-	{
-		string dir = name == "data.json" ? AppContext.BaseDirectory : Play.ServerData;
-		return JsonNode.Parse(File.ReadAllText(Path.Combine(dir, name)));
-	}
-
 	[Fact]
 	public void NewGuestLogsInThroughTheBoxesAndLoadsTheServersData()
 	{
@@ -47,7 +41,7 @@ public class LoginTests
 		Play.Do("tap RightButton");
 		Play.InScene("MenuScene");
 
-		JsonNode data = ServerFile("data.json");
+		JsonNode data = JsonNode.Parse(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data.json")));
 		Dictionary<string, string[]> byCategory = data["conditions"].AsArray()
 			.GroupBy(c => (string)c["category"]).ToDictionary(g => g.Key, g => g.Select(c => (string)c["condition_code"]).ToArray());
 		Assert.Equal(byCategory.Keys.OrderBy(k => k), dm.m_DictConditions.Keys.OrderBy(k => k));
@@ -59,7 +53,7 @@ public class LoginTests
 		Assert.Equal(new[] { "ef001", "ef002", "ef003", "ef004" }, dm.m_DictEffectObjects.Keys);
 
 		Assert.Equal("Guest", PlayerPrefs.GetString("LoginRecord"));
-		JsonNode account = ServerFile("state.json")["accounts"][0];
+		JsonNode account = Play.ServerState()["accounts"][0];
 		Assert.Equal(PlayerPrefs.GetString("DeviceToken"), (string)account["device_token"]);
 		Assert.Equal((string)account["account"], PlayerPrefs.GetString("Account"));
 		Assert.Equal((string)account["password"], PlayerPrefs.GetString("Password"));

@@ -1,5 +1,4 @@
 // Issue 8: the menu's options, the Facebook link and the way on to the story.
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -43,7 +42,7 @@ public class MenuTests
 		Assert.Null(Play.Find("Panel"));
 		Play.InScene("StoryScene");
 		Assert.Equal("FB", PlayerPrefs.GetString("LoginRecord"));
-		JsonNode account = JsonNode.Parse(File.ReadAllText(Path.Combine(Play.ServerData, "state.json")))["accounts"][0];
+		JsonNode account = Play.ServerState()["accounts"][0];
 		Assert.Equal(FB.AccessToken, (string)account["fb_token"]);
 
 		Play.Start(false);

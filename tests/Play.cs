@@ -32,6 +32,22 @@ static class Play
 		s_Server.Start();
 	}
 
+	/// <summary>The server stand-in's saved state: its accounts and scores.</summary>
+	public static System.Text.Json.Nodes.JsonNode ServerState()
+	{
+		return System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(ServerData, "state.json")));
+	}
+
+	/// <summary>Stops the server, changes its saved state and starts it again on that state.</summary>
+	public static void EditServerState(Action<System.Text.Json.Nodes.JsonNode> change)
+	{
+		StopServer();
+		System.Text.Json.Nodes.JsonNode state = ServerState();
+		change(state);
+		File.WriteAllText(Path.Combine(ServerData, "state.json"), state.ToJsonString());
+		StartServer(false);
+	}
+
 	public static void StopServer()
 	{
 		if (s_Server != null) s_Server.Stop();
@@ -65,6 +81,15 @@ static class Play
 	}
 
 	public static GameObject Find(string name) { return GameObject.Find(name); }
+
+	public static float PlayerX() { return Find("OMIPlayer").transform.position.x / Build.PixelToWorld; }
+
+	/// <summary>Holds the walking strip toward x until the player should stand within the tolerance of it.</summary>
+	public static void WalkTo(float x, float tolerance)
+	{
+		float distance = Math.Abs(x - PlayerX());
+		if (distance > tolerance) Do("hold " + (x > PlayerX() ? 300 : -300) + " -700 " + (distance / 576f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+	}
 
 	public static string Text(string name) { return Find(name).GetComponent<UILabel>().text; }
 

@@ -21,12 +21,7 @@ public class RankingTests
 	public void PersonalWorldAndFriendsListsShowTheRecordedScoresMedalsTheOwnRowAndAvatars()
 	{
 		Play.GuestInMenu();
-		Play.StopServer();
-		string path = Path.Combine(Play.ServerData, "state.json");
-		JsonNode state = JsonNode.Parse(File.ReadAllText(path));
-		state["scores"] = new JsonArray(new[] { 500, 2500, 1200 }.Select(s => (JsonNode)new JsonObject { ["member_id"] = 1, ["score"] = s, ["date"] = "2026-12-01" }).ToArray());
-		File.WriteAllText(path, state.ToJsonString());
-		Play.StartServer(false);
+		Play.EditServerState(state => state["scores"] = new JsonArray(new[] { 500, 2500, 1200 }.Select(s => (JsonNode)new JsonObject { ["member_id"] = 1, ["score"] = s, ["date"] = "2026-12-01" }).ToArray()));
 
 		Play.Do("tap RankingButton");
 		Play.InScene("RankingScene");

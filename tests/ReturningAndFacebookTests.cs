@@ -1,5 +1,4 @@
 // Issue 7: a returning player logs in by itself; Facebook players go through the sign-in stand-in.
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -9,7 +8,7 @@ public class ReturningAndFacebookTests
 {
 	static JsonArray Accounts()
 	{
-		return JsonNode.Parse(File.ReadAllText(Path.Combine(Play.ServerData, "state.json")))["accounts"].AsArray();
+		return Play.ServerState()["accounts"].AsArray();
 	}
 
 	[Fact]

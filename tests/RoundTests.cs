@@ -1,6 +1,5 @@
 // Issue 11: a round from the countdown to the upload, pause, and the rules the round rests on.
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;
@@ -17,8 +16,6 @@ public class RoundTests
 		Assert.True(Play.Until(() => !GameObject.Find("GameBlockLayer").GetComponent<BoxCollider>().enabled));
 	}
 
-	static float PlayerX() { return Play.Find("OMIPlayer").transform.position.x / Build.PixelToWorld; }
-
 	/// <summary>Walks under the nearest alien that is up, until the round ends.</summary>
 	public static void Hunt()
 	{
@@ -28,8 +25,7 @@ public class RoundTests
 				.Where(e => e != null && e.GetComponent<BoxCollider>().enabled).ToArray();
 			if (up.Length > 0)
 			{
-				float x = up.Select(e => e.transform.position.x / Build.PixelToWorld).OrderBy(ex => Mathf.Abs(ex - PlayerX())).First();
-				if (Mathf.Abs(x - PlayerX()) > 30) Play.Do("hold " + (x > PlayerX() ? 500 : -500) + " -700 " + (Mathf.Abs(x - PlayerX()) / 576f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+				Play.WalkTo(up.Select(e => e.transform.position.x / Build.PixelToWorld).OrderBy(ex => Mathf.Abs(ex - Play.PlayerX())).First(), 30);
 			}
 			Program.Frames(5);
 			return Play.Find("GameResult(Clone)") != null;
@@ -49,7 +45,7 @@ public class RoundTests
 		Hunt();
 		Assert.Equal("UI_timeup", Play.SpriteName("GameHint"));
 		Assert.True(GameController._TotalScore > 0);
-		JsonNode state = JsonNode.Parse(File.ReadAllText(Path.Combine(Play.ServerData, "state.json")));
+		JsonNode state = Play.ServerState();
 		Assert.Equal(GameController._TotalScore, (int)state["scores"][0]["score"]);
 		GameController gc = Play.Find("GameController").GetComponent<GameController>();
 		string[] killed = gc.KillEnemyCountDict.Where(p => p.Value > 0 && p.Key != "en000").Select(p => p.Key).OrderBy(k => k).ToArray();

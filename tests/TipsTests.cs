@@ -26,14 +26,12 @@ public class TipsTests
 		Play.Do("tap TipNext");
 	}
 
-	static float PlayerX() { return Play.Find("OMIPlayer").transform.position.x / Build.PixelToWorld; }
-
 	/// <summary>Walks on the strip until the player stands under x, then fires until the object is gone.</summary>
 	static bool KillAt(float x, string alien)
 	{
 		return Play.Until(() =>
 		{
-			if (Mathf.Abs(PlayerX() - x) > 40) Play.Do("hold " + (x > PlayerX() ? 300 : -300) + " -700 " + (Mathf.Abs(PlayerX() - x) / 576f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+			Play.WalkTo(x, 40);
 			foreach (GameObject ink in GameObject.FindGameObjectsWithTag("Ink"))
 			{
 				Vector3 p = ink.transform.position / Build.PixelToWorld;

@@ -478,21 +478,15 @@ namespace UnityEngine
 			{
 				if (mb.m_Started && Runs(mb)) Call(mb, "FixedUpdate");
 			}
+			// Bodies move and colliders are gathered in one pass; bounds are read only after every move.
 			List<Collider> colliders = new List<Collider>();
-			foreach (GameObject go in s_Objects.ToArray())
+			foreach (GameObject go in s_Objects)
 			{
 				if (!go.activeInHierarchy) continue;
 				foreach (Component c in go.m_Components)
 				{
 					Rigidbody rb = c as Rigidbody;
 					if (rb != null && !rb.m_Destroyed) go.transform.position = go.transform.position + rb.velocity * dt;
-				}
-			}
-			foreach (GameObject go in s_Objects)
-			{
-				if (!go.activeInHierarchy) continue;
-				foreach (Component c in go.m_Components)
-				{
 					Collider col = c as Collider;
 					if (col != null && col.enabled && !col.m_Destroyed) colliders.Add(col);
 				}
