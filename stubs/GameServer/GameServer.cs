@@ -103,7 +103,7 @@ public class GameServer
 			TcpClient client;
 			try { client = m_Listener.AcceptTcpClient(); }
 			catch (SocketException) { return; }
-			catch (ObjectDisposedException) { return; }
+			catch (InvalidOperationException) { return; }
 			new Thread(() => Serve(client)) { IsBackground = true }.Start();
 		}
 	}
