@@ -17,7 +17,7 @@ public class RoundTests
 	}
 
 	/// <summary>Walks under the nearest alien that is up, until the round ends.</summary>
-	public static void Hunt()
+	internal static void Hunt()
 	{
 		Assert.True(Play.Until(() =>
 		{
