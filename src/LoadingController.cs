@@ -288,10 +288,12 @@ public class LoadingController : BaseControl
 
     void LoadingFinished()
     {
-        // If the scene load is still running when LoadingTime fires, nothing changes here and the
-        // bar then halts at 99 with no further call to end the loop.
+        // If the scene load is still running when LoadingTime fires, this looks again shortly, so
+        // the bar reaches 100 once the load has finished.
         if (m_bSceneLoadFinished)
             m_iProgress = 100;
+        else
+            Invoke("LoadingFinished", 0.1f);
     }
 
     public void PressLoading()

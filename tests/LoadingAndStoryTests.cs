@@ -27,6 +27,20 @@ public class LoadingAndStoryTests
 	}
 
 	[Fact]
+	public void ARetryAnsweredAfterLoadingTimeStillOpensTheNextScene()
+	{
+		Play.GuestInMenu();
+		Play.StopServer();
+		Play.Do("tap TipsButton");
+		Play.InScene("LoadingScene");
+		Assert.True(Play.Until(() => Play.Find("RightButton") != null));
+		Program.Frames(5 * 30);
+		Play.StartServer(false);
+		Play.Do("tap RightButton");
+		Play.InScene("TipsScene");
+	}
+
+	[Fact]
 	public void AFirstPlayRunsTheStoryByItselfThroughLoadingToTheTips()
 	{
 		Play.GuestInMenu();
