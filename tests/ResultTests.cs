@@ -35,6 +35,9 @@ public class ResultTests
 			.Where(p => p.Value > 0 && p.Key != "en000").ToDictionary(p => p.Key, p => p.Value);
 		ResultObjectManager[] rows = Host.Objects.Select(o => o.GetComponent<ResultObjectManager>()).Where(r => r != null).ToArray();
 		Assert.Equal(kills.Count, rows.Length);
+		float[] heights = rows.Select(r => r.transform.parent).Distinct().Select(p => p.localPosition.y).ToArray();
+		Assert.Equal((rows.Length + 1) / 2, heights.Length);
+		Assert.Equal(heights.OrderByDescending(y => y).Distinct(), heights);
 		int[] scores = rows.Select(r => DataManager.GetInstance().m_DictEnemyData[r.Enemy.transform.Cast<Transform>().Single().name.Replace("(Clone)", "")].m_iScore).ToArray();
 		Assert.Equal(scores.OrderBy(x => x), scores);
 		foreach (ResultObjectManager row in rows)

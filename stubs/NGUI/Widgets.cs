@@ -73,10 +73,15 @@ public class UIButton : MonoBehaviour
 	}
 }
 
-/// <summary>Reposition stacks the active children downward, cellHeight apart.</summary>
+/// <summary>Reposition stacks the active children downward, cellHeight apart; Start does it once.</summary>
 public class UIGrid : MonoBehaviour
 {
 	public float cellHeight = 100f;
+
+	void Start()
+	{
+		Reposition();
+	}
 
 	public void Reposition()
 	{
