@@ -64,6 +64,13 @@ public class RankingTests
 		Play.GuestInMenu();
 		Play.Do("tap RankingButton");
 		Play.InScene("RankingScene");
+		Play.Do("tap World");
+		Loaded();
+		RankingObjectScript[] rows = Rows();
+		Assert.Equal(13, rows.Length);
+		Assert.Equal(new[] { "UI_ranking_bg_self", "0", "13" }, new[] { rows[0].BGTexture.mainTexture.name, rows[0].RankingScoreLabel.text, rows[0].RankingNumLabel.text });
+		Assert.Equal(new[] { "Aki", "UI_ranking_icon_1st" }, new[] { rows[1].UserName.text, rows[1].RankingIcon.spriteName });
+
 		object[][] cases = { new object[] { 0, 2, 10, true }, new object[] { 1, 1, 9, false }, new object[] { 2, 3, 8, false }, new object[] { 3, 4, 7, false } };
 		foreach (object[] c in cases)
 		{

@@ -384,23 +384,34 @@ public class GameServer
 			if (friends && account != member) continue;
 			List<Score> scores = m_State.scores.Where(s => s.member_id == account.id).ToList();
 			if (scores.Count == 0) continue;
-			rows.Add(new JsonObject
-			{
-				["member_id"] = account.id,
-				["score"] = scores.Max(s => s.score),
-				["nick_name"] = "Player " + account.account,
-				["member_pic"] = string.Empty
-			});
+			rows.Add(Row(account, scores.Max(s => s.score)));
 		}
 		rows = rows.OrderByDescending(r => (int)r["score"]).ToList();
 		for (int i = 0; i < rows.Count; i++) rows[i]["rank"] = i + 1;
 		return rows;
 	}
 
+	static JsonObject Row(Account account, int score)
+	{
+		return new JsonObject
+		{
+			["member_id"] = account.id,
+			["score"] = score,
+			["nick_name"] = "Player " + account.account,
+			["member_pic"] = string.Empty
+		};
+	}
+
+	/// <summary>The board with `myself` always: a player without a score gets score 0, ranked after the last row.</summary>
 	string Ranking(Account member, List<JsonObject> rows, int page)
 	{
 		JsonObject myself = rows.FirstOrDefault(r => (int)r["member_id"] == member.id);
-		return Page("rank_data", rows.Select(r => (JsonNode)r.DeepClone()).ToList(), page, myself == null ? null : myself.DeepClone());
+		if (myself == null)
+		{
+			myself = Row(member, 0);
+			myself["rank"] = rows.Count + 1;
+		}
+		return Page("rank_data", rows.Select(r => (JsonNode)r.DeepClone()).ToList(), page, myself.DeepClone());
 	}
 
 	string Page(string key, List<JsonNode> items, int page, JsonNode myself)
