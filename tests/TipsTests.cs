@@ -84,7 +84,10 @@ public class TipsTests
 		Next(13);
 		WaitTip(14);
 		Assert.True(Play.Find("TipHand").GetComponents<UI2DSpriteAnimationCustom>()[5].enabled);
+		int aliens = Host.Objects.Count(o => o.GetComponent<EnemyController>() != null);
 		Play.Do("touch 177 357");
+		WaitTip(15);
+		Assert.True(aliens - Host.Objects.Count(o => o.GetComponent<EnemyController>() != null) > 1, aliens + " aliens before the blast");
 		Next(15);
 		Next(16);
 		Play.InScene("MenuScene");
