@@ -207,7 +207,7 @@ public class LoginControl : BaseControl
 	{
 		base.RetryLeftCallback(obj);
 
-		if(m_eRetryState == RETRY_STATE.RETRY_GUEST_LOGIN || m_eRetryState == RETRY_STATE.RETRY_ACCOUNT_LOGIN || m_eRetryState == RETRY_STATE.RETRY_FB_SDK_LOGIN || m_eRetryState == RETRY_STATE.RETRY_FB_LOGIN)
+		if(m_eRetryState == RETRY_STATE.RETRY_GUEST_LOGIN || m_eRetryState == RETRY_STATE.RETRY_FB_SDK_LOGIN || m_eRetryState == RETRY_STATE.RETRY_FB_LOGIN)
 		{
 			m_FBLogin.SetActive(true);
 			m_GuestLogin.SetActive(true);

@@ -71,7 +71,7 @@ public class ReturningAndFacebookTests
 	}
 
 	[Fact]
-	public void ARejectedSavedPasswordOpensRetryBoxOneWhoseLeftButtonShowsTheLoginButtons()
+	public void ARejectedSavedPasswordOpensRetryBoxOneWhoseLeftButtonEndsTheProgram()
 	{
 		Play.GuestInMenu();
 		Play.StartServer(true);
@@ -79,6 +79,7 @@ public class ReturningAndFacebookTests
 		Assert.True(Play.Until(() => Play.Find("PopUpBox(Clone)") != null));
 		Assert.StartsWith("#01 ", Play.Text("MessageLabel"));
 		Play.Do("tap LeftButton");
-		Assert.NotNull(Play.Find("GuestLoginButton"));
+		Assert.True(Host.QuitRequested);
+		Assert.Null(Play.Find("GuestLoginButton"));
 	}
 }
