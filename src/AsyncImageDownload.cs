@@ -61,7 +61,7 @@ public class AsyncImageDownload : MonoBehaviour
 
 	static string CacheName(string url)
 	{
-		byte[] hash = MD5.HashData(Encoding.UTF8.GetBytes(url));
+		byte[] hash = MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(url));
 		return System.BitConverter.ToString(hash).Replace("-", string.Empty) + ".png";
 	}
 }

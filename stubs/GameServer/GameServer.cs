@@ -67,16 +67,14 @@ public class GameServer
 
 	public static void Main(string[] args)
 	{
-		int port = 80;
 		string data = Path.Combine(Directory.GetCurrentDirectory(), ".data", "server");
-		string appver = Environment.GetEnvironmentVariable("GAME_SERVER_APPVER");
+		string appver = null;
 		for (int i = 0; i + 1 < args.Length; i += 2)
 		{
-			if (args[i] == "--port") port = int.Parse(args[i + 1]);
-			else if (args[i] == "--data") data = args[i + 1];
+			if (args[i] == "--data") data = args[i + 1];
 			else if (args[i] == "--appver") appver = args[i + 1];
 		}
-		GameServer server = new GameServer(data, port, appver);
+		GameServer server = new GameServer(data, 80, appver);
 		server.Start();
 		Console.WriteLine("game server on 127.0.0.1:" + server.Port + ", state in " + server.m_StateFile);
 		Thread.Sleep(Timeout.Infinite);

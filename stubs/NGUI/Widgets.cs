@@ -10,7 +10,6 @@ public class UIWidget : MonoBehaviour
 	public int width = 100;
 	public int height = 100;
 	public float alpha = 1f;
-	public int depth;
 }
 
 public class UISprite : UIWidget

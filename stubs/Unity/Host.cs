@@ -38,7 +38,7 @@ namespace UnityEngine
 
 		public static string SceneName { get; private set; }
 		public static bool QuitRequested { get; internal set; }
-		public static string ResourcesPath { get; set; }
+		internal static string ResourcesPath { get; set; }
 		public static IList<GameObject> Objects { get { return s_Objects.AsReadOnly(); } }
 
 		public static void SetPaths(string persistentDataPath, string streamingAssetsPath, string resourcesPath)
@@ -235,7 +235,7 @@ namespace UnityEngine
 
 		internal static void CancelInvoke(MonoBehaviour target, string method)
 		{
-			s_Invokes.RemoveAll(i => i.target == (object)target && (method == null || i.method == method));
+			s_Invokes.RemoveAll(i => i.target == (object)target && i.method == method);
 		}
 
 		internal static bool StepCoroutine(Coroutine co)

@@ -76,11 +76,6 @@ namespace UnityEngine
 			Host.CancelInvoke(this, methodName);
 		}
 
-		public void CancelInvoke()
-		{
-			Host.CancelInvoke(this, null);
-		}
-
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
 			Coroutine co = new Coroutine();

@@ -24,7 +24,7 @@ namespace UnityEngine
 			set { m_Enabled = value; }
 		}
 
-		public Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
+		internal Rigidbody attachedRigidbody { get { return gameObject.GetComponentInParent<Rigidbody>(); } }
 
 		public abstract Bounds bounds { get; }
 
@@ -38,7 +38,6 @@ namespace UnityEngine
 
 	public class BoxCollider : Collider
 	{
-		public Vector3 center;
 		public Vector3 size = Vector3.one;
 
 		public override Bounds bounds
@@ -46,16 +45,14 @@ namespace UnityEngine
 			get
 			{
 				Vector3 s = transform.lossyScale;
-				Vector3 world = transform.position + Vector3.Scale(s, center);
 				Vector3 worldSize = Vector3.Scale(s, size);
-				return new Bounds(world, new Vector3(Mathf.Abs(worldSize.x), Mathf.Abs(worldSize.y), Mathf.Abs(worldSize.z)));
+				return new Bounds(transform.position, new Vector3(Mathf.Abs(worldSize.x), Mathf.Abs(worldSize.y), Mathf.Abs(worldSize.z)));
 			}
 		}
 	}
 
 	public class SphereCollider : Collider
 	{
-		public Vector3 center;
 		public float radius = 0.5f;
 
 		float WorldRadius
@@ -72,7 +69,7 @@ namespace UnityEngine
 			get
 			{
 				float r = WorldRadius;
-				return new Bounds(transform.position + Vector3.Scale(transform.lossyScale, center), new Vector3(2 * r, 2 * r, 2 * r));
+				return new Bounds(transform.position, new Vector3(2 * r, 2 * r, 2 * r));
 			}
 		}
 

@@ -44,14 +44,12 @@ namespace UnityEngine
 
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position;
 		public TouchPhase phase;
 	}
 
 	public enum KeyCode
 	{
-		None = 0,
 		Escape = 27
 	}
 
@@ -73,7 +71,7 @@ namespace UnityEngine
 		/// <summary>Host: one finger at a screen position in this frame's phase.</summary>
 		public static void FeedTouch(Vector2 screenPosition, TouchPhase phase)
 		{
-			s_Touches.Add(new Touch { fingerId = 0, position = screenPosition, phase = phase });
+			s_Touches.Add(new Touch { position = screenPosition, phase = phase });
 		}
 
 		/// <summary>Host: the mouse at a screen position, pressed or released in this frame.</summary>
@@ -129,7 +127,6 @@ namespace UnityEngine
 
 		public bool allowSceneActivation = true;
 		public float progress { get { return m_Progress; } }
-		public bool isDone { get { return m_Done; } }
 
 		internal override bool Ready { get { return m_Done; } }
 
@@ -232,7 +229,7 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message) { Host.Log(message == null ? "Null" : message.ToString()); }
-		public static void LogError(object message) { Host.Log("[error] " + message); }
+		internal static void LogError(object message) { Host.Log("[error] " + message); }
 	}
 
 	public class AudioClip : Object
@@ -243,13 +240,10 @@ namespace UnityEngine
 	{
 		public AudioClip clip;
 		public bool loop;
-		public float volume = 1f;
 
-		public bool isPlaying { get; private set; }
-
-		public void Play() { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
+		public void Play() { }
+		public void Stop() { }
+		public void Pause() { }
 		public void PlayOneShot(AudioClip clip) { }
 	}
 
