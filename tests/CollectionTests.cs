@@ -7,10 +7,7 @@ using Xunit;
 
 public class CollectionTests
 {
-	static CollectionOMIScript[] Entries()
-	{
-		return Host.Objects.Select(o => o.GetComponent<CollectionOMIScript>()).Where(e => e != null).ToArray();
-	}
+	static CollectionOMIScript[] Entries() { return Play.All<CollectionOMIScript>(); }
 
 	static string Id(CollectionOMIScript entry) { return (string)typeof(CollectionOMIScript).GetField("m_EnemyKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entry); }
 
@@ -28,9 +25,7 @@ public class CollectionTests
 		RoundTests.Hunt();
 		string[] fresh = DataManager.GetInstance().m_ListNewCollected.ToArray();
 		Assert.NotEmpty(fresh);
-		Play.Do("tap CollectButton");
-		Play.InScene("CollectionScene");
-		Assert.True(Play.Until(() => Entries().Length > 0 && Play.Find("LoadingBar") == null));
+		Open();
 		CollectionOMIScript[] entries = Entries();
 		Assert.Equal(12, entries.Length);
 		Assert.DoesNotContain("en000", entries.Select(Id));

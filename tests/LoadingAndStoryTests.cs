@@ -41,12 +41,20 @@ public class LoadingAndStoryTests
 	}
 
 	[Fact]
-	public void AFirstPlayRunsTheStoryByItselfThroughLoadingToTheTips()
+	public void AFirstPlayRunsTheStoryStepByStepThroughLoadingToTheTips()
 	{
 		Play.GuestInMenu();
 		Play.Do("tap PlayButton");
 		Play.InScene("StoryScene");
-		Play.InScene("LoadingScene", 60);
+		StoryController story = Play.All<StoryController>().Single();
+		foreach (string step in new[] { "S1Talk2", "S2", "S3Focus", "S4Focus", "S5Gate1", "S5Gate4", "S6", "S7" })
+			Assert.True(Play.Until(() => Play.Find(step) != null, 30), step);
+		System.Func<string, Texture> shown = name => Play.Find(name) == null ? null : Play.Find(name).GetComponent<UITexture>().mainTexture;
+		Assert.True(Play.Until(() => shown("S7Omi2") == story.S7OmiDamange));
+		Assert.True(Play.Until(() => shown("S8Omi") == story.S8Img));
+		Assert.True(Play.Until(() => Play.Find("S8Omi") == null && Play.Find("S8OmiGun") != null));
+		Assert.True(Play.Until(() => Play.Find("baseWhite") != null && shown("BG") == story.BGTexture));
+		Play.InScene("LoadingScene", 30);
 		Assert.True(DataManager.GetInstance().m_bIsFromStory);
 		Play.InScene("TipsScene");
 	}

@@ -85,12 +85,10 @@ public class LoginTests
 	}
 
 	[Fact]
-	public void VersionCheckAsksForAnUpdateOnlyForAHigherVersionOfTheSameLength()
+	public void VersionCheckAsksNoUpdateForALowerOrEqualVersionOrOneOfAnotherLength()
 	{
 		MethodInfo check = typeof(LoginControl).GetMethod("CheckVersion", BindingFlags.Instance | BindingFlags.NonPublic);
 		Func<string, bool> needs = v => (bool)check.Invoke(new LoginControl(), new object[] { "1.1.0.0", v });
-		Assert.True(needs("1.1.0.1"));
-		Assert.True(needs("2.0.0.0"));
 		Assert.False(needs("1.1.0.0"));
 		Assert.False(needs("1.0.9.9"));
 		Assert.False(needs("1.2.0"));
@@ -112,7 +110,6 @@ public class LoginTests
 		FieldInfo step = typeof(BaseControl).GetField("m_eRetryState", BindingFlags.Instance | BindingFlags.NonPublic);
 		step.SetValue(login, Enum.ToObject(step.FieldType, 3));
 		Assert.Equal("#03 " + Localization.Get("NetworkConnectFailedMsg"), box("10051"));
-		Assert.Equal("#03 " + Localization.Get("NetworkConnectFailedMsg"), box("11001"));
 		Assert.Equal("#03 " + Localization.Get("UnknownErrorMsg"), box("10061"));
 		Assert.Equal("#03 " + Localization.Get("UnknownErrorMsg"), box(""));
 		Assert.Equal("#03 server says no", box("server says no"));

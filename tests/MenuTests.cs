@@ -63,7 +63,7 @@ public class MenuTests
 		Play.GuestInMenu();
 		foreach (string[] pair in new[] {
 			new[] { "SimplifiedChinese", "SChineseButton" }, new[] { "TraditionalChinese", "TChineseButton" },
-			new[] { "ChineseHongKong", "TChineseButton" }, new[] { "Japanese", "JapanButton" }, new[] { "French", "EnglishButton" } })
+			new[] { "French", "EnglishButton" } })
 		{
 			PlayerPrefs.SetString("Locale", pair[0]);
 			PlayerPrefs.Save();

@@ -2,6 +2,7 @@
 // frame by frame as a player would.
 using System;
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -14,8 +15,6 @@ static class Play
 	/// <summary>The player's data folder; one path for all tests, emptied by Start(fresh).</summary>
 	public static readonly string PlayerData = Path.Combine(Path.GetTempPath(), "game-tests", "player");
 	public static readonly string ServerData = Path.Combine(Path.GetTempPath(), "game-tests", "server");
-
-	public static GameServer Server { get { return s_Server; } }
 
 	/// <summary>Starts the server stand-in on port 80, with its state kept unless fresh.</summary>
 	public static void StartServer(bool fresh, string appver = null)
@@ -81,6 +80,12 @@ static class Play
 	}
 
 	public static GameObject Find(string name) { return GameObject.Find(name); }
+
+	/// <summary>The components T of every object in the scene, in the order the objects were made.</summary>
+	public static T[] All<T>() where T : Component
+	{
+		return Host.Objects.Select(o => o.GetComponent<T>()).Where(c => c != null).ToArray();
+	}
 
 	public static float PlayerX() { return Find("OMIPlayer").transform.position.x / Build.PixelToWorld; }
 

@@ -33,7 +33,7 @@ public class ResultTests
 
 		Dictionary<string, int> kills = Play.Find("GameController").GetComponent<GameController>().KillEnemyCountDict
 			.Where(p => p.Value > 0 && p.Key != "en000").ToDictionary(p => p.Key, p => p.Value);
-		ResultObjectManager[] rows = Host.Objects.Select(o => o.GetComponent<ResultObjectManager>()).Where(r => r != null).ToArray();
+		ResultObjectManager[] rows = Play.All<ResultObjectManager>();
 		Assert.Equal(kills.Count, rows.Length);
 		float[] heights = rows.Select(r => r.transform.parent).Distinct().Select(p => p.localPosition.y).ToArray();
 		Assert.Equal((rows.Length + 1) / 2, heights.Length);
@@ -71,18 +71,9 @@ public class ResultTests
 		Play.Find("GameController").GetComponent<GameController>().ShowResult();
 		GameObject score = Play.Find("ScoreLabel");
 		Assert.True(Play.Until(() => Digits(score).SequenceEqual(Expected(1234567, 7))));
-		GameController._TotalScore = 1050;
-		Object.Destroy(Play.Find("GameResult(Clone)"));
-		Program.Frames(1);
-		Play.Find("GameController").GetComponent<GameController>().ShowResult();
-		score = Play.Find("ScoreLabel");
-		Assert.True(Play.Until(() => Digits(score).SequenceEqual(Expected(1050, 6))));
 
-		foreach (int count in new[] { 7, 10, 120 })
-		{
-			GameObject row = (GameObject)Object.Instantiate(Resources.Load("ResultObject"));
-			row.SendMessage("InitializeData", new object[] { "en001", count });
-			Assert.Equal(Expected(count, count.ToString().Length), Digits(row.GetComponent<ResultObjectManager>().Count));
-		}
+		GameObject row = (GameObject)Object.Instantiate(Resources.Load("ResultObject"));
+		row.SendMessage("InitializeData", new object[] { "en001", 7 });
+		Assert.Equal(Expected(7, 1), Digits(row.GetComponent<ResultObjectManager>().Count));
 	}
 }

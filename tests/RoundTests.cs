@@ -21,8 +21,8 @@ public class RoundTests
 	{
 		Assert.True(Play.Until(() =>
 		{
-			EnemyController[] up = Host.Objects.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<EnemyController>())
-				.Where(e => e != null && e.GetComponent<BoxCollider>().enabled).ToArray();
+			EnemyController[] up = Play.All<EnemyController>()
+				.Where(e => e.gameObject.activeInHierarchy && e.GetComponent<BoxCollider>().enabled).ToArray();
 			if (up.Length > 0)
 			{
 				Play.WalkTo(up.Select(e => e.transform.position.x / Build.PixelToWorld).OrderBy(ex => Mathf.Abs(ex - Play.PlayerX())).First(), 30);

@@ -84,10 +84,10 @@ public class TipsTests
 		Next(13);
 		WaitTip(14);
 		Assert.True(Play.Find("TipHand").GetComponents<UI2DSpriteAnimationCustom>()[5].enabled);
-		int aliens = Host.Objects.Count(o => o.GetComponent<EnemyController>() != null);
+		int aliens = Play.All<EnemyController>().Length;
 		Play.Do("touch 177 357");
 		WaitTip(15);
-		Assert.True(aliens - Host.Objects.Count(o => o.GetComponent<EnemyController>() != null) > 1, aliens + " aliens before the blast");
+		Assert.True(aliens - Play.All<EnemyController>().Length > 1, aliens + " aliens before the blast");
 		Next(15);
 		Next(16);
 		Play.InScene("MenuScene");
@@ -103,6 +103,6 @@ public class TipsTests
 		Play.Do("tap SkipButton");
 		Host.Log = was;
 		Play.InScene("MenuScene");
-		Assert.Contains(log, l => l.StartsWith("[analytics] screen"));
+		Assert.Contains("[analytics] screen 略過新手教學", log);
 	}
 }
