@@ -52,7 +52,7 @@ public class GameServer
 	State m_State;
 	TcpListener m_Listener;
 
-	public int Port { get; private set; }
+	public int Port { get; }
 
 	public GameServer(string dataFolder, int port, string appVersion)
 	{
@@ -85,7 +85,6 @@ public class GameServer
 		m_Listener = new TcpListener(IPAddress.Loopback, Port);
 		m_Listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
 		m_Listener.Start();
-		Port = ((IPEndPoint)m_Listener.LocalEndpoint).Port;
 		new Thread(Accept) { IsBackground = true }.Start();
 	}
 
