@@ -57,7 +57,7 @@ public class ApiTaskHelper
 		_strParam += "&access_token={2}";
 		_strParam += "&platform={3}";
 		_strParam += "&language={4}";
-		_strParam = String.Format(_strParam, THE_APP_ID, social, accessToken, platform, language);
+		_strParam = String.Format(_strParam, THE_APP_ID, Escape(social), Escape(accessToken), Escape(platform), Escape(language));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -67,7 +67,7 @@ public class ApiTaskHelper
         {
 		IPHostEntry _iphostEntry;
 		_iphostEntry = Dns.GetHostEntry(LOGIN_HOST);
-		_strURL = String.Format(_strURL, _iphostEntry.AddressList[0].ToString(), LOGIN_PORT, FB_LOGIN_NAME);
+		_strURL = String.Format(_strURL, UrlHost(_iphostEntry.AddressList[0]), LOGIN_PORT, FB_LOGIN_NAME);
 		
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 		}
@@ -101,7 +101,7 @@ public class ApiTaskHelper
 		_strParam += "&device_token={1}";
 		_strParam += "&platform={2}";
 		_strParam += "&language={3}";
-		_strParam = String.Format(_strParam, THE_APP_ID, deviceToken, platform, language);
+		_strParam = String.Format(_strParam, THE_APP_ID, Escape(deviceToken), Escape(platform), Escape(language));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -111,7 +111,7 @@ public class ApiTaskHelper
         {		
 		IPHostEntry _iphostEntry;
 		_iphostEntry = Dns.GetHostEntry(LOGIN_HOST);
-		_strURL = String.Format(_strURL, _iphostEntry.AddressList[0].ToString(), LOGIN_PORT, GUEST_LOGIN_NAME);
+		_strURL = String.Format(_strURL, UrlHost(_iphostEntry.AddressList[0]), LOGIN_PORT, GUEST_LOGIN_NAME);
 		
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 		}
@@ -148,7 +148,7 @@ public class ApiTaskHelper
 		_strParam += "&device_token={3}";
 		_strParam += "&platform={4}";
 		_strParam += "&language={5}";
-		_strParam = String.Format(_strParam, THE_APP_ID, account, password, deviceToken, platform, language);
+		_strParam = String.Format(_strParam, THE_APP_ID, Escape(account), Escape(password), Escape(deviceToken), Escape(platform), Escape(language));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -158,7 +158,7 @@ public class ApiTaskHelper
         {
 		IPHostEntry _iphostEntry;
 		_iphostEntry = Dns.GetHostEntry(LOGIN_HOST);
-		_strURL = String.Format(_strURL, _iphostEntry.AddressList[0].ToString(), LOGIN_PORT, ACCOUNT_LOGIN_NAME);
+		_strURL = String.Format(_strURL, UrlHost(_iphostEntry.AddressList[0]), LOGIN_PORT, ACCOUNT_LOGIN_NAME);
 		
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 		}
@@ -193,7 +193,7 @@ public class ApiTaskHelper
 		_strParam += "&mode={2}";
 		_strParam += "&social={3}";
 		_strParam += "&access_token={4}";
-		_strParam = String.Format(_strParam, THE_APP_ID, fentatraToken, mode, social, accessToken);
+		_strParam = String.Format(_strParam, THE_APP_ID, Escape(fentatraToken), Escape(mode), Escape(social), Escape(accessToken));
 		
 		string _strURL;
 		_strURL = "http://{0}";
@@ -203,7 +203,7 @@ public class ApiTaskHelper
         {
 		IPHostEntry _iphostEntry;
 		_iphostEntry = Dns.GetHostEntry(LOGIN_HOST);
-		_strURL = String.Format(_strURL, _iphostEntry.AddressList[0].ToString(), LOGIN_PORT, FB_BIND_NAME);
+		_strURL = String.Format(_strURL, UrlHost(_iphostEntry.AddressList[0]), LOGIN_PORT, FB_BIND_NAME);
 		
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 		}
@@ -234,7 +234,7 @@ public class ApiTaskHelper
 		_strParam = "app_id={0}";
 		_strParam += "&os={1}";
 		_strParam += "&version={2}";
-		_strParam = String.Format(_strParam, THE_APP_ID, platform, version);
+		_strParam = String.Format(_strParam, THE_APP_ID, Escape(platform), Escape(version));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -244,7 +244,7 @@ public class ApiTaskHelper
         {		
 		IPHostEntry _iphostEntry;
 		_iphostEntry = Dns.GetHostEntry(LOGIN_HOST);
-		_strURL = String.Format(_strURL, _iphostEntry.AddressList[0].ToString(), LOGIN_PORT, GET_ASSETS_NAME);
+		_strURL = String.Format(_strURL, UrlHost(_iphostEntry.AddressList[0]), LOGIN_PORT, GET_ASSETS_NAME);
 		
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 		}
@@ -278,7 +278,7 @@ public class ApiTaskHelper
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
 		_strParam += "&language={2}";
-		_strParam = String.Format(_strParam, page, token, language);
+		_strParam = String.Format(_strParam, page, Escape(token), Escape(language));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -296,7 +296,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -314,7 +314,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -332,7 +332,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -350,7 +350,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -370,7 +370,7 @@ public class ApiTaskHelper
 		_strParam = "score={0}";
 		_strParam += "&enemy_ids={1}";
 		_strParam += "&token={2}";
-		_strParam = String.Format(_strParam, score, enemyIds, token);
+		_strParam = String.Format(_strParam, score, Escape(enemyIds), Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -390,7 +390,7 @@ public class ApiTaskHelper
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
 		_strParam += "&language={2}";
-		_strParam = String.Format(_strParam, page, token, language);
+		_strParam = String.Format(_strParam, page, Escape(token), Escape(language));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -408,7 +408,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -426,7 +426,7 @@ public class ApiTaskHelper
 		string _strParam;
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
-		_strParam = String.Format(_strParam, page, token);
+		_strParam = String.Format(_strParam, page, Escape(token));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -446,7 +446,7 @@ public class ApiTaskHelper
 		_strParam = "page={0}";
 		_strParam += "&token={1}";
 		_strParam += "&access_token={2}";
-		_strParam = String.Format(_strParam, page, token, accessToken);
+		_strParam = String.Format(_strParam, page, Escape(token), Escape(accessToken));
 
 		string _strURL;
 		_strURL = "http://{0}";
@@ -457,4 +457,15 @@ public class ApiTaskHelper
 		SocketConnect.GetInstance().PostData(_strURL, _strParam, "utf-8", calFunc);
 	}
 
+	// Form values are sent URL-encoded, so '&', '=', '+' and non-ASCII text reach the server as given.
+	private static string Escape(string value)
+	{
+		return value == null ? string.Empty : Uri.EscapeDataString(value);
+	}
+
+	// An IPv6 address stands in a URL only in brackets.
+	private static string UrlHost(IPAddress address)
+	{
+		return address.AddressFamily == AddressFamily.InterNetworkV6 ? "[" + address + "]" : address.ToString();
+	}
 }

@@ -48,7 +48,7 @@ public class SocketConnect
 				IPEndPoint remoteEP = new IPEndPoint(ipAddress, iPort);
 
 				if (clientSocket == null) {
-						clientSocket = new Socket (AddressFamily.InterNetwork, SocketType.Stream, ProtocolType.Tcp);
+						clientSocket = new Socket (ipAddress.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
 				}
 
 				StateObject state = new StateObject();
@@ -76,6 +76,11 @@ public class SocketConnect
 				// The event is set before EndConnect, so a failed connect also releases the wait.
 				// The failure is then reported through the catch blocks instead.
 				ConnectDone.Set (); 
+
+				// After a timeout Closed has already dropped the socket and told the caller.
+				if (clientSocket == null) {
+						return;
+				}
         
 				StateObject state = (StateObject)asyncConnect.AsyncState;        
 
@@ -242,9 +247,11 @@ public class SocketConnect
 						int bytesRead = clientSocket.EndReceive (ar);
 						
 						if (bytesRead > 0) {
-								// Each 2048-byte chunk is decoded as UTF-8 on its own, whatever
-								// encoding the request used.
-								state.sb.Append (Encoding.UTF8.GetString (state.buffer, 0, bytesRead));
+								// The response is decoded as UTF-8. The decoder keeps the bytes of a
+								// character split between two 2048-byte chunks until the rest arrives.
+								char[] chars = new char[state.decoder.GetCharCount (state.buffer, 0, bytesRead)];
+								state.decoder.GetChars (state.buffer, 0, bytesRead, chars, 0);
+								state.sb.Append (chars);
                      
 								clientSocket.BeginReceive (state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback (ReceiveCallback), state);
 
@@ -384,19 +391,21 @@ public class SocketConnect
 		}
 
 		/// <summary>
-		/// On iPhone and the OSX editor, the socket is only disconnected for reuse and the field
-		/// keeps it. On other platforms it is shut down, closed and set to null, so the next post
-		/// creates a new one.
+		/// On iPhone and the OSX editor, a connected socket is only disconnected for reuse and the
+		/// field keeps it. Otherwise it is shut down if connected, closed and set to null, so the
+		/// next post creates a new one.
 		/// </summary>
 		public void Closed()
 		{
 			
-				if (Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor) {
+				if ((Application.platform == RuntimePlatform.IPhonePlayer || Application.platform == RuntimePlatform.OSXEditor) && clientSocket != null && clientSocket.Connected) {
 			
 						clientSocket.Disconnect (true);
 				} else {
-						if (clientSocket != null && clientSocket.Connected) {
-								clientSocket.Shutdown (SocketShutdown.Both);
+						if (clientSocket != null) {
+								if (clientSocket.Connected) {
+										clientSocket.Shutdown (SocketShutdown.Both);
+								}
 								clientSocket.Close ();
 						}
 			
@@ -414,5 +423,6 @@ public class SocketConnect
 				public ApiTaskHelper.CallbackDelegate calFunc;
 				public byte[] buffer = new byte[BufferSize];
 				public StringBuilder sb;
+				public Decoder decoder = Encoding.UTF8.GetDecoder ();
 		}
 }

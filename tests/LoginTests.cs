@@ -171,5 +171,28 @@ public class LoginTests
 		Assert.Equal("moved", moved.Item2);
 		Assert.Contains("POST /next.php HTTP/1.0", requests[1]);
 		Assert.Contains("token=abc&page=2", requests[1]);
+
+		// A character split between two 2048-byte reads comes out whole.
+		string body = new string('a', 2048 - 20) + "中文";
+		port = Peer(p => new[] { "HTTP/1.0 200 OK\r\n\r\n" + body }, requests);
+		Assert.Equal(body, Post("http://127.0.0.1:" + port + "/a.php", "x=1").Item2);
+
+		// On iPhone a refused connect still reaches the caller, and the next post connects anew.
+		TcpListener closed = new TcpListener(IPAddress.Loopback, 0);
+		closed.Start();
+		int closedPort = ((IPEndPoint)closed.LocalEndpoint).Port;
+		closed.Stop();
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		try
+		{
+			Assert.Equal(ApiTaskHelper.API_STATE.API_STATE_ERROR, Post("http://127.0.0.1:" + closedPort + "/a.php", "x=1")?.Item1);
+			port = Peer(p => new[] { "HTTP/1.0 200 OK\r\n\r\nagain" }, requests);
+			Assert.Equal("again", Post("http://127.0.0.1:" + port + "/a.php", "x=1")?.Item2);
+		}
+		finally
+		{
+			Application.platform = RuntimePlatform.Android;
+			SocketConnect.GetInstance().Closed();
+		}
 	}
 }

@@ -25,6 +25,14 @@ public class ReturningAndFacebookTests
 		Assert.False(buttons);
 		Assert.Single(Accounts());
 		Assert.Equal((string)Accounts()[0]["account"], DataManager.GetInstance().m_strAccount);
+
+		// A saved password with form characters in it is sent as it is.
+		Play.EditServerState(state => state["accounts"][0]["password"] = "a+b&c=d é");
+		PlayerPrefs.SetString("Password", "a+b&c=d é");
+		PlayerPrefs.Save();
+		Play.Start(false);
+		Assert.True(Play.Until(() => Host.SceneName == "MenuScene" || Play.Find("PopUpBox(Clone)") != null));
+		Assert.Equal("MenuScene", Host.SceneName);
 	}
 
 	[Fact]
