@@ -199,7 +199,7 @@ public class LoginControl : BaseControl
 		}
 		else if(m_eRetryState == RETRY_STATE.RETRY_LOAD_ASSETS)
 		{
-			StartCoroutine(LoadAssets(false,m_iDownLoadAssetIdx));
+			StartCoroutine(LoadAssets(m_iDownLoadAssetIdx < 0,m_iDownLoadAssetIdx));
 		}
 	}
 
@@ -746,9 +746,9 @@ public class LoginControl : BaseControl
 					
 					if(strStatus != null && strStatus.Equals("ok"))
 					{
-						if(dict["effects"] != null)
+						if(dict["tools"] != null)
 						{
-							List<System.Object> bullets = dict["effects"] as List<System.Object>;
+							List<System.Object> bullets = dict["tools"] as List<System.Object>;
 							foreach(System.Object obj in bullets)
 							{
 								ToolData data = new ToolData();
@@ -1297,6 +1297,7 @@ public class LoginControl : BaseControl
 			}
 			print("Download Assets error occur " + m_WWW.error);
 			m_WWW.Dispose ();
+			m_WWW = null;
 			m_eRetryState = RETRY_STATE.RETRY_LOAD_ASSETS;
 			OpenRetryBox(Localization.Get("UnknownErrorMsg"), this.gameObject.transform);
 		}

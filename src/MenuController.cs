@@ -316,10 +316,6 @@ public class MenuController : BaseControl {
 			nextLanguage = "TraditionalChinese";
 		}
 
-		// Runs before the new language is applied when needSet is true, so these labels are
-		// localized with the previous Localization.language.
-		gameObject.BroadcastMessage("OnLocalize");
-
 		if (needSet) {
 			DataManager.GetInstance().m_strLocale = nextLanguage;
 			Localization.language = nextLanguage;
@@ -329,6 +325,9 @@ public class MenuController : BaseControl {
 			PlayerPrefs.SetString("Locale", nextLanguage);
 			PlayerPrefs.Save();
 		}
+
+		// Runs after the new language is applied, so these labels are localized with it.
+		gameObject.BroadcastMessage("OnLocalize");
 	}
 
 	public void SoundOnClick() {

@@ -373,12 +373,15 @@ public class RankingManager : BaseControl {
 
 	//Event
 	public void PersonTouched() {
+		if (m_bIsApiRunning == true) return;
 		ButtonOnTouched(0);
 	}
 	public void WorldTouched() {
+		if (m_bIsApiRunning == true) return;
 		ButtonOnTouched(1);
 	}
 	public void FriendsTouched() {
+		if (m_bIsApiRunning == true) return;
 		if ("FB".Equals(DataManager.GetInstance().m_strLoginRecord)) {
 			ButtonOnTouched(2);
 		} else {

@@ -19,6 +19,10 @@ public class MenuTests
 		Play.GuestInMenu();
 		Assert.Null(Play.Find("OptionBox"));
 		Play.Do("tap OptionButton");
+		GameObject localized = new GameObject("LocalizedTitle");
+		localized.transform.parent = Play.Find("OptionBox").transform;
+		localized.AddComponent<UITexture>();
+		localized.AddComponent<LocalizeChangeTexture>().key = "UI_login02_fb";
 		Play.Do("tap SoundOffButton");
 		Assert.Equal("Button_sub_click", Play.SpriteName("SoundOffButton"));
 		Assert.Equal("Button_sub_normal", Play.SpriteName("SoundOnButton"));
@@ -28,6 +32,7 @@ public class MenuTests
 		Assert.Equal("JapanButton", Highlighted());
 		Assert.Equal("Japanese", Localization.language);
 		Assert.Equal("ja", DataManager.GetInstance().m_strLanguage);
+		Assert.Equal("UI_login02_fb_jp", localized.GetComponent<UITexture>().mainTexture.name);
 
 		Play.Do("tap CopyrightButton");
 		Assert.Null(Play.Find("OptionBox"));

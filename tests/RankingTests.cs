@@ -57,8 +57,12 @@ public class RankingTests
 		Play.GuestInMenu();
 		Play.Do("tap RankingButton");
 		Play.InScene("RankingScene");
-		Play.Do("tap World");
+		// A tab tapped while the world ranking's pages are still loading waits for them.
+		Assert.True(Play.Until(() => Play.Find("LoadingBar") == null));
+		Play.Find("World").SendMessage("OnClick");
+		Play.Find("Person").SendMessage("OnClick");
 		Loaded();
+		Assert.Equal("UI_ranking_button_clicked", Play.Find("World").GetComponent<UIButton>().normalSprite);
 		RankingObjectScript[] rows = Rows();
 		Assert.Equal(13, rows.Length);
 		Assert.Equal(new[] { "UI_ranking_bg_self", "0", "13" }, new[] { rows[0].BGTexture.mainTexture.name, rows[0].RankingScoreLabel.text, rows[0].RankingNumLabel.text });

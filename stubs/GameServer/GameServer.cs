@@ -253,8 +253,7 @@ public class GameServer
 			case "/get_effect_list.php":
 				return Page("effects", m_Data["effects"].AsArray().Select(n => n.DeepClone()).ToList(), page, null);
 			case "/get_tool_list.php":
-				// The game reads the tool list under "effects" too.
-				return Page("effects", m_Data["tools"].AsArray().Select(n => n.DeepClone()).ToList(), page, null);
+				return Page("tools", m_Data["tools"].AsArray().Select(n => n.DeepClone()).ToList(), page, null);
 			case "/get_enemy_list.php":
 			case "/get_collected_enemy_list.php":
 				return Page("enemies", Enemies(member), page, null);
