@@ -92,7 +92,7 @@ public class DizzyTrap : MonoBehaviour
             {
                 TimeBar.transform.localScale = new Vector3(timeBarScaleX - m_fScaleUnit, 1f, 1f);
 			}
-			else
+			else if(timeBarScaleX > 0)
             {
                 TimeBar.transform.localScale = Vector3.zero;
 				TimesUpDisappear();

@@ -86,8 +86,8 @@ public class EnemyController : MonoBehaviour
 		string parentName = Parent.name;
 		int cloneIndex = parentName.IndexOf("(Clone)");
 
-		if (cloneIndex >= 0 && DataManager.GetInstance ().m_eEnemyState == DataManager.EnemyState.STATE_INGAME ||
-			DataManager.GetInstance ().m_eEnemyState == DataManager.EnemyState.STATE_TIPS) {
+		if (cloneIndex >= 0 && (DataManager.GetInstance ().m_eEnemyState == DataManager.EnemyState.STATE_INGAME ||
+			DataManager.GetInstance ().m_eEnemyState == DataManager.EnemyState.STATE_TIPS)) {
 			ViewRect.depth = 1;
 
 			// Strips the clone suffix so the name matches the data key, e.g. "e001(Clone)" becomes
@@ -153,6 +153,7 @@ public class EnemyController : MonoBehaviour
 		// Cancels pending shots and disables the collider so the retreating enemy neither fires
 		// nor takes hits.
 		CancelInvoke ("CreateBullet");
+		CancelInvoke ("Fire");
 
 		m_BoxCollider.enabled = false;
 
@@ -222,8 +223,10 @@ public class EnemyController : MonoBehaviour
 			// A missile kills regardless of remaining HP.
 			if(HP <= 0 || other.gameObject.CompareTag("Missile"))
 			{
-				// Disabled so further hits during the death fade are not counted twice.
+				// Disabled so further hits during the death fade are not counted twice, and the
+				// pending retreat is dropped so a dead enemy does not also run away.
 				m_BoxCollider.enabled = false;
+				CancelInvoke ("Hide");
 				// Payload order is kill time, score, enemy key, spot position.
 				object[] obj = {Time.timeSinceLevelLoad, ScoreNum, m_strTag, Parent.transform.localPosition, };
 				m_GameController.SendMessage("EnemyBeKilled", obj);

@@ -140,7 +140,7 @@ public class EnemyGenerator : MonoBehaviour
 					}
 				}
 			}
-			else if(conditionCode.Equals(eData.m_strCondition1Code) || conditionCode.Equals(eData.m_strCondition2Code.ToLower()) && DataManager.GetInstance().m_DictConditionSatisfy[eData.m_strCondition1Code] && DataManager.GetInstance().m_DictConditionSatisfy[eData.m_strCondition2Code.ToLower()])
+			else if((conditionCode.Equals(eData.m_strCondition1Code) || conditionCode.Equals(eData.m_strCondition2Code.ToLower())) && DataManager.GetInstance().m_DictConditionSatisfy[eData.m_strCondition1Code] && DataManager.GetInstance().m_DictConditionSatisfy[eData.m_strCondition2Code.ToLower()])
 			{
 				if(DataManager.GetInstance().m_DictEnemyObjects.ContainsKey(key) && DataManager.GetInstance().m_DictEnemyObjects[key] != null)
 				{
@@ -249,11 +249,13 @@ public class EnemyGenerator : MonoBehaviour
 		}
 
 		EnemyData eData = DataManager.GetInstance().m_DictEnemyData[enemyCode];
-		// Spawns min(free spots, show amount); with no free spots nothing spawns.
-		for(int i=0;i<(m_PositionRemainList.Count < eData.m_iShowAmount ? m_PositionRemainList.Count : eData.m_iShowAmount);i++)
+		// Spawns min(free spots, show amount), counted before any spot is taken; with no free spots
+		// nothing spawns.
+		int showAmount = m_PositionRemainList.Count < eData.m_iShowAmount ? m_PositionRemainList.Count : eData.m_iShowAmount;
+		for(int i=0;i<showAmount;i++)
 		{
 			int indexMax = m_PositionRemainList.Count-1 > 0 ? m_PositionRemainList.Count-1 : 0;
-			int number = Random.Range(0, indexMax);
+			int number = Random.Range(0, indexMax + 1);
 
 			Vector3 pos = m_PositionRemainList[number];
 

@@ -92,18 +92,18 @@ public class InkScript : MonoBehaviour {
 				{
 					if( localPoint.x > 0 )
 					{
-						// On the right side the stack records Left when the top is not Left, and
-						// on the left side the reverse; pushes happen only when the top changes.
-						if( !MobDirection.Left.Equals(m_MoveOverStack.Peek()) )
+						// The stack records the side reached, Right on the right and Left on the
+						// left; pushes happen only when the side changes.
+						if( !MobDirection.Right.Equals(m_MoveOverStack.Peek()) )
 						{
-							m_MoveOverStack.Push(MobDirection.Left);
+							m_MoveOverStack.Push(MobDirection.Right);
 						}
 					}
 					else
 					{
-						if( !MobDirection.Right.Equals(m_MoveOverStack.Peek()) )
+						if( !MobDirection.Left.Equals(m_MoveOverStack.Peek()) )
 						{
-							m_MoveOverStack.Push(MobDirection.Right);
+							m_MoveOverStack.Push(MobDirection.Left);
 						}
 					}
 					

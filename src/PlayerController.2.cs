@@ -587,11 +587,12 @@ public class PlayerController : MonoBehaviour
                     m_MissileManager.SendMessage("Initialized", args);
                 }
 
-                // When the picked tool is "i000" it is counted twice on this pickup.
+                // When the picked tool is "i000" it is counted twice on this pickup. Only the counts
+                // this pickup raised, the picked tool's and "i000", are checked.
                 m_DictToolCount[strToolId]++;
                 foreach (string strToolKey in m_DictToolCount.Keys)
                 {
-                    if (m_DictToolCount[strToolKey] <= 0)
+                    if (m_DictToolCount[strToolKey] <= 0 || (strToolKey != strToolId && strToolKey != "i000"))
                     {
                         continue;
                     }

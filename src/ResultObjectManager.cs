@@ -33,8 +33,8 @@ public class ResultObjectManager : MonoBehaviour {
 		int num = count;
 		int idx = 0;
 
-		// Digits are collected least significant first; a count of 0 leaves the list empty.
-		while(num != 0)
+		// Digits are collected least significant first; a count of 0 gives the one digit 0.
+		while(num != 0 || countDigitList.Count == 0)
 		{
 			int remainder = num % 10;
 
@@ -58,8 +58,7 @@ public class ResultObjectManager : MonoBehaviour {
 			number.transform.parent = Count.transform;
 			number.transform.localScale = Vector3.one;
 			number.transform.localPosition = new Vector3(xPos,0,0);
-			// Reads digits from most significant, clamping at index 0; with count 0 the list is
-			// empty and indexing it throws.
+			// Reads digits from most significant, clamping at index 0.
 			int subIndex = ((countDigitList.Count - 1 - i) > 0)?countDigitList.Count - 1 - i : 0;
 			UISprite numSprite = number.GetComponent<UISprite>();
 			numSprite.spriteName = "UI_number_0"+countDigitList[subIndex];

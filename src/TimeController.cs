@@ -93,9 +93,11 @@ public class TimeController : MonoBehaviour
 				{
 					list = m_TGenerateData[_CurrentGameTime];
 				}
-				else if(m_TGenerateData.ContainsKey(_CurrentGameTime - GameController._TotalGameTime))
+				// A time-passed key due in the same second is taken as well.
+				if(m_TGenerateData.ContainsKey(_CurrentGameTime - GameController._TotalGameTime))
 				{
-					list = m_TGenerateData[_CurrentGameTime - GameController._TotalGameTime];
+					list = new List<ConditionData>(list ?? new List<ConditionData>());
+					list.AddRange(m_TGenerateData[_CurrentGameTime - GameController._TotalGameTime]);
 				}
 				if(list != null)
 				{

@@ -1,6 +1,7 @@
 // Issue 11: a round from the countdown to the upload, pause, and the rules the round rests on.
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json.Nodes;
 using UnityEngine;
 using Xunit;
@@ -99,6 +100,9 @@ public class RoundTests
 		Assert.False(Satisfied["e002"]);
 		gc.SendMessage("EnemyBeKilled", Kill("en002", 3));
 		Assert.True(Satisfied["e002"]);
+		// en011 wants e002 and c001 together, so e002 alone does not bring it.
+		Program.Frames(2);
+		Assert.Null(Play.Find("en011(Clone)"));
 		for (int i = 1; i <= 3; i++)
 		{
 			gc.SendMessage("EnemyBeKilled", Kill("en001", 5 + 2 * i));
@@ -133,12 +137,35 @@ public class RoundTests
 		Assert.Equal(score + 100, GameController._TotalScore);
 		Program.Frames(2);
 		Assert.False(Play.Find("ComboManager").GetComponent<UISprite>().enabled);
+
+		// Picking up the clock brings en005 (condition i001); a missile picked up after it does not
+		// bring en005 again.
+		System.Func<string, Collider> prop = id =>
+		{
+			GameObject made = (GameObject)Object.Instantiate(DataManager.GetInstance().m_DictToolObjects[id]);
+			made.SendMessage("Initialized", id);
+			return made.GetComponent<Collider>();
+		};
+		GameObject player = Play.Find("OMIPlayer");
+		player.SendMessage("OnTriggerEnter", prop("i001"));
+		Program.Frames(2);
+		Assert.Single(Play.All<EnemyController>().Where(e => e.Parent.name == "en005(Clone)"));
+		player.SendMessage("OnTriggerEnter", prop("i003"));
+		Program.Frames(2);
+		Assert.Single(Play.All<EnemyController>().Where(e => e.Parent.name == "en005(Clone)"));
 	}
 
 	[Fact]
 	public void ScoreConditionsFireOnceAndTimeConditionsAtTheirSecond()
 	{
-		Play.ToRound();
+		// t003, 35 seconds left, falls in the same second as t001, 10 seconds passed.
+		Play.GuestInMenu();
+		DataManager.GetInstance().m_DictConditions["T"].Add(new ConditionData { m_strConditionCode = "t003", m_strCategory = "T", m_strAppearTime = "A", m_iTimeLeft = 35 });
+		Satisfied["t003"] = false;
+		Play.Do("tap PlayButton");
+		Play.InScene("TipsScene", 60);
+		Play.Do("tap SkipButton");
+		Play.InScene("InGameScene");
 		GameObject gc = Play.Find("GameController");
 		for (int i = 0; i < 9; i++) gc.SendMessage("EnemyBeKilled", Kill("en003", 10 * i));
 		Assert.False(Satisfied["s001"]);
@@ -160,6 +187,7 @@ public class RoundTests
 		Assert.False(Satisfied["t001"]);
 		Assert.Equal(35, at(35));
 		Assert.True(Satisfied["t001"]);
+		Assert.True(Satisfied["t003"]);
 		Assert.False(Satisfied["t002"]);
 		at(11);
 		Assert.False(Satisfied["t002"]);
@@ -192,6 +220,33 @@ public class RoundTests
 		missiles.SendMessage("GoLaunching", new Vector3(0.2f, 0.4f, 0));
 		Assert.Equal("Object_missile_noempty", Play.SpriteName("MissileItem4"));
 		Assert.Equal("Object_missile_empty", Play.SpriteName("MissileItem5"));
+	}
+
+	[Fact]
+	public void ASpawnTakesEveryFreeSpotItIsOwedAndAnAlienKilledJustBeforeItsTimeDoesNotAlsoRunAway()
+	{
+		Play.ToRound();
+		Started();
+		EnemyController alien = null;
+		Assert.True(Play.Until(() => (alien = Play.All<EnemyController>().FirstOrDefault(e => e.GetComponent<TweenPosition>().enabled)) != null));
+		alien.ExistTime = 0.05f;
+		Assert.True(Play.Until(() => alien.GetComponent<BoxCollider>().enabled));
+		GameObject blast = new GameObject("Blast");
+		blast.tag = "Missile";
+		alien.gameObject.SendMessage("OnTriggerEnter", blast.AddComponent<BoxCollider>());
+		Program.Frames(45);
+		GameController gc = Play.Find("GameController").GetComponent<GameController>();
+		Dictionary<string, int> runs = (Dictionary<string, int>)typeof(GameController).GetField("m_DictAddRun", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(gc);
+		Assert.Equal(0, runs["en000"]);
+
+		// With two spots free, en001 (two at a time) takes both.
+		GameObject generator = Play.Find("EnemyGenerator");
+		List<Vector3> free = (List<Vector3>)typeof(EnemyGenerator).GetField("m_PositionRemainList", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(generator.GetComponent<EnemyGenerator>());
+		free.RemoveRange(2, free.Count - 2);
+		int before = Play.All<EnemyController>().Length;
+		generator.SendMessage("GenerateEnemyFactory", "en001");
+		Assert.Equal(before + 2, Play.All<EnemyController>().Length);
+		Assert.Empty(free);
 	}
 
 	[Fact]

@@ -67,6 +67,13 @@ public class TipsTests
 		Next(4);
 		WaitTip(5);
 		Assert.NotEmpty(GameObject.FindGameObjectsWithTag("Ink"));
+		// One crossing is half a stroke; the way back completes it.
+		GameObject blot = GameObject.FindGameObjectsWithTag("Ink")[0];
+		Vector3 at = blot.transform.position / Build.PixelToWorld;
+		Play.Do("swipe " + (int)(at.x + 190) + " " + (int)at.y + " " + (int)(at.x - 190) + " " + (int)at.y);
+		Assert.Equal(1f, blot.GetComponent<UISprite>().alpha);
+		Play.Do("swipe " + (int)(at.x - 190) + " " + (int)at.y + " " + (int)(at.x + 190) + " " + (int)at.y);
+		Assert.Equal(0.7f, blot.GetComponent<UISprite>().alpha);
 		Next(5);
 		WaitTip(6);
 		BreakTrap("IceObject");
