@@ -149,10 +149,10 @@ public class RoundTests
 		GameObject player = Play.Find("OMIPlayer");
 		player.SendMessage("OnTriggerEnter", prop("i001"));
 		Program.Frames(2);
-		Assert.Single(Play.All<EnemyController>().Where(e => e.Parent.name == "en005(Clone)"));
+		Assert.Single(Play.All<EnemyController>(), e => e.Parent.name == "en005(Clone)");
 		player.SendMessage("OnTriggerEnter", prop("i003"));
 		Program.Frames(2);
-		Assert.Single(Play.All<EnemyController>().Where(e => e.Parent.name == "en005(Clone)"));
+		Assert.Single(Play.All<EnemyController>(), e => e.Parent.name == "en005(Clone)");
 	}
 
 	[Fact]
