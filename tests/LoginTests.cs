@@ -18,8 +18,14 @@ public class LoginTests
 	public void NewGuestLogsInThroughTheBoxesAndLoadsTheServersData()
 	{
 		Play.StartServer(true);
+		// The server's one update bundle is fetched after the local bundle.
+		StringWriter served = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(served);
 		Play.Start(true);
 		Assert.True(Play.Until(() => Play.Find("GuestLoginButton") != null));
+		Console.SetOut(console);
+		Assert.Contains("GET /bundles/update.unity3d", served.ToString());
 		Assert.NotNull(Play.Find("FBLoginButton"));
 		Assert.Null(Play.Find("LoadingBar"));
 		DataManager dm = DataManager.GetInstance();
