@@ -61,6 +61,7 @@ public class ResultTests
 		}
 		Play.Do("tap CollectButton");
 		Play.InScene("CollectionScene");
+		Assert.True(Play.Until(() => Play.Find("LoadingBar") == null));
 	}
 
 	[Fact]
