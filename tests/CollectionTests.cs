@@ -11,7 +11,7 @@ public class CollectionTests
 
 	static string Id(CollectionOMIScript entry) { return (string)typeof(CollectionOMIScript).GetField("m_EnemyKey", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(entry); }
 
-	static void Open()
+	internal static void Open()
 	{
 		Play.Do("tap CollectButton");
 		Play.InScene("CollectionScene");

@@ -59,9 +59,7 @@ public class ResultTests
 			Play.Do("tap NewCollection");
 			Assert.Equal(5000f, Play.Find("NewCollection").transform.localPosition.y);
 		}
-		Play.Do("tap CollectButton");
-		Play.InScene("CollectionScene");
-		Assert.True(Play.Until(() => Play.Find("LoadingBar") == null));
+		CollectionTests.Open();
 	}
 
 	[Fact]
