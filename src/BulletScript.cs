@@ -43,8 +43,8 @@ public class BulletScript : MonoBehaviour
 	private void Start()
 	{
         m_Sound.Play();
-		Rigidbody i_cP = GetComponent<Rigidbody>();
-		i_cP.velocity = Direction * m_fBulletSpeed;
+		Rigidbody rigidbody = GetComponent<Rigidbody>();
+		rigidbody.velocity = Direction * m_fBulletSpeed;
 		string strBulletName = gameObject.name;
 		// Requires the object to be an instantiated clone; on a name without "(Clone)" IndexOf
 		// returns -1 and Substring throws.

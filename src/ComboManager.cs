@@ -38,13 +38,13 @@ public class ComboManager : MonoBehaviour
 		for(;combo != 0; combo /= 10)
 		{
 			int number = combo % 10;
-			GameObject i_cNumberObj = Instantiate(m_ComboNum) as GameObject;
-			i_cNumberObj.transform.parent = gameObject.transform;
-			i_cNumberObj.transform.localScale = Vector3.one;
+			GameObject numberObj = Instantiate(m_ComboNum) as GameObject;
+			numberObj.transform.parent = gameObject.transform;
+			numberObj.transform.localScale = Vector3.one;
 
-			m_ListNumbers.Add(i_cNumberObj);
+			m_ListNumbers.Add(numberObj);
 
-			UISprite Sprite = i_cNumberObj.GetComponent<UISprite>();
+			UISprite Sprite = numberObj.GetComponent<UISprite>();
 			Sprite.spriteName = "UI_combo_number_0" + number;
 		}
 

@@ -251,10 +251,10 @@ public class DataManager
         {
             // If the stored string is not a JSON array, the cast yields null and the loop below
             // throws.
-            List<object> rankArray = Facebook.MiniJSON.Json.Deserialize(strNewCollected) as List<object>;
-            foreach (object friendRank in rankArray)
+            List<object> newCollectedArray = Facebook.MiniJSON.Json.Deserialize(strNewCollected) as List<object>;
+            foreach (object enemyId in newCollectedArray)
             {
-                m_ListNewCollected.Add(friendRank.ToString());
+                m_ListNewCollected.Add(enemyId.ToString());
             }
         }
 

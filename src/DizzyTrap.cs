@@ -26,12 +26,12 @@ public class DizzyTrap : MonoBehaviour
 	
 	private void Start()
 	{
-		string strBulletName = gameObject.name;
-		int nCloneIndex = strBulletName.IndexOf("(Clone)");
+		string strEffectName = gameObject.name;
+		int nCloneIndex = strEffectName.IndexOf("(Clone)");
 		// Uses the prefab name without "(Clone)" as the effect key; a missing key throws here.
-		strBulletName = strBulletName.Substring(0, nCloneIndex);
+		strEffectName = strEffectName.Substring(0, nCloneIndex);
 
-		EffectData stEffect = DataManager.GetInstance().m_DictEffectData[strBulletName];
+		EffectData stEffect = DataManager.GetInstance().m_DictEffectData[strEffectName];
 		if(stEffect.m_fKeepTime > 0)
         {
 			RemainTime = stEffect.m_fKeepTime;

@@ -150,29 +150,29 @@ public class GameController : BaseControl
             DateTime dtPrevOpen = Convert.ToDateTime(PlayerPrefs.GetString("OpenAppDate"));
             DateTime dtNowOpen = DateTime.Now;
             TimeSpan tsAppOpen = dtNowOpen.Subtract(dtPrevOpen);
-            // The value is in whole hours despite its name; the bands below are 24–35 hours (next
-            // day) and 168–335 hours (one to two weeks).
-            long timeIntervalSeconds = (long)tsAppOpen.TotalHours;
+            // Whole hours; the bands below are 24–35 hours (next day) and 168–335 hours (one to two
+            // weeks).
+            long timeIntervalHours = (long)tsAppOpen.TotalHours;
 
             bool bInRetentionNow = false;
-            if (timeIntervalSeconds >= 24 && timeIntervalSeconds < 36)
+            if (timeIntervalHours >= 24 && timeIntervalHours < 36)
             {
                 bInRetentionNow = true;
                 // Tracking.
-                object[] objPass = new object[4] { "留存率", "次日留存", string.Empty, timeIntervalSeconds };
+                object[] objPass = new object[4] { "留存率", "次日留存", string.Empty, timeIntervalHours };
                 GATracking(objPass);
             }
-            else if (timeIntervalSeconds >= 168 && timeIntervalSeconds < 336)
+            else if (timeIntervalHours >= 168 && timeIntervalHours < 336)
             {
                 bInRetentionNow = true;
                 // Tracking.
-                object[] objPass = new object[4] { "留存率", "週留存", string.Empty, timeIntervalSeconds };
+                object[] objPass = new object[4] { "留存率", "週留存", string.Empty, timeIntervalHours };
                 GATracking(objPass);
             }
 
             // Once 336 hours have passed, retention is marked done without tracking, so no later
             // window can fire.
-            if (bInRetentionNow || timeIntervalSeconds >= 336)
+            if (bInRetentionNow || timeIntervalHours >= 336)
             {
                 PlayerPrefs.SetInt("Retention", 1);
                 PlayerPrefs.Save();
@@ -440,8 +440,8 @@ public class GameController : BaseControl
         m_SpriteStartEnd.spriteName = "UI_timeup";
         m_SpriteStartEnd.enabled = true;
 
-        AudioSource clip = m_SpriteStartEnd.GetComponent<AudioSource>();
-        clip.Play();
+        AudioSource sound = m_SpriteStartEnd.GetComponent<AudioSource>();
+        sound.Play();
 
         // Blocking input again at time-up stops missile touches during the upload and result.
         OpenBlockLayer(true);
@@ -931,10 +931,10 @@ public class GameController : BaseControl
     /// </summary>
     private void GATracking(object[] passObject)
     {
-        string strTicketGroup = (string)passObject[0];
-        string strTicketName = (string)passObject[1];
-        string strMemo = (string)passObject[2];
+        string strCategory = (string)passObject[0];
+        string strAction = (string)passObject[1];
+        string strLabel = (string)passObject[2];
         long lngValue = (long)passObject[3];
-        googleAnalytics.LogEvent(strTicketGroup, strTicketName, strMemo, lngValue);
+        googleAnalytics.LogEvent(strCategory, strAction, strLabel, lngValue);
     }
 }

@@ -62,7 +62,7 @@ public class GamePauseController : MonoBehaviour {
 
     public void ConfirmYes()
     {
-        GameObject gcWorld = GameObject.Find("GameController");
+        GameObject gameController = GameObject.Find("GameController");
 
         if (DataManager.GetInstance().m_strMenuDateTime.Length > 0)
         {
@@ -75,7 +75,7 @@ public class GamePauseController : MonoBehaviour {
             {
                 // Tracking.
                 object[] objPass = new object[4] { "遊玩時間", "首次遊玩時間", "離開遊戲", timeIntervalSeconds };
-                gcWorld.SendMessage("GATracking", objPass);
+                gameController.SendMessage("GATracking", objPass);
 
                 DataManager.GetInstance().m_bIsFirstPlay = false;
                 PlayerPrefs.SetInt("FirstPlay", 0);
@@ -85,7 +85,7 @@ public class GamePauseController : MonoBehaviour {
             {
                 // Tracking.
                 object[] objPass = new object[4] { "遊玩時間", "遊玩時間", "離開遊戲", timeIntervalSeconds };
-                gcWorld.SendMessage("GATracking", objPass);
+                gameController.SendMessage("GATracking", objPass);
 
                 DataManager.GetInstance().m_strMenuDateTime = string.Empty;
             }
@@ -93,7 +93,7 @@ public class GamePauseController : MonoBehaviour {
 
         // Tracking.
         object[] objPass2 = new object[4] { "遊玩時間", "正式遊戲遊玩時間", "離開遊戲", (long)Time.timeSinceLevelLoad };
-        gcWorld.SendMessage("GATracking", objPass2);
+        gameController.SendMessage("GATracking", objPass2);
 
         // Time scale survives a scene load, so it has to be restored before loading or the next
         // scene would start frozen.

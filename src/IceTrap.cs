@@ -36,12 +36,12 @@ public class IceTrap : MonoBehaviour {
 	
 	void Start()
 	{
-		string tempString = name;
-        int lastIndex = tempString.IndexOf("(Clone)");
+		string effectName = name;
+        int cloneIndex = effectName.IndexOf("(Clone)");
         // Strips the "(Clone)" suffix so the prefab name can key the effect table; a name without
         // "(Clone)" gives -1 and Substring throws.
-        tempString = tempString.Substring(0, lastIndex);
-    	EffectData data = DataManager.GetInstance().m_DictEffectData[tempString];
+        effectName = effectName.Substring(0, cloneIndex);
+    	EffectData data = DataManager.GetInstance().m_DictEffectData[effectName];
 		
 		//get effect data
 		if(data.m_fKeepTime > 0)
@@ -98,8 +98,8 @@ public class IceTrap : MonoBehaviour {
 		if( DataManager.GetInstance().m_eEnemyState == DataManager.EnemyState.STATE_TIPS )
 		{
 			//Tip場景中，則需顯示"下一個"的按鈕，繼續提示場景
-			GameObject continueController = GameObject.Find("GameController");
-			continueController.SendMessage("ShowNextButton");
+			GameObject gameController = GameObject.Find("GameController");
+			gameController.SendMessage("ShowNextButton");
 		}
 	}
 	

@@ -23,10 +23,10 @@ public class InkTrap : MonoBehaviour {
 
 	void Start()
 	{
-		string tempString = name;
-        int lastIndex = tempString.IndexOf("(Clone)");
-        tempString = tempString.Substring(0, lastIndex);
-    	EffectData data = DataManager.GetInstance().m_DictEffectData[tempString];
+		string effectName = name;
+        int cloneIndex = effectName.IndexOf("(Clone)");
+        effectName = effectName.Substring(0, cloneIndex);
+    	EffectData data = DataManager.GetInstance().m_DictEffectData[effectName];
 		
 		//get effect data
 		if(data.m_fKeepTime > 0)
@@ -35,24 +35,24 @@ public class InkTrap : MonoBehaviour {
 		}
 		
 		// Random.Range with ints excludes the upper bound, so this is 3 or 4, never 5.
-		int ronValue = Random.Range(3, 5);
+		int inkCount = Random.Range(3, 5);
 		List<int> positionList = new List<int>(){0,1,2,3,4};
 		
-		for(int i=0;i<(5-ronValue);i++)
+		for(int i=0;i<(5-inkCount);i++)
 		{
 			// The upper bound is excluded here too, so the last remaining position is never
 			// removed.
-			int dis = Random.Range(0, positionList.Count-1);
-			positionList.RemoveAt(dis);
+			int removeIndex = Random.Range(0, positionList.Count-1);
+			positionList.RemoveAt(removeIndex);
 		}
 		
-		GameObject yprefab = Resources.Load("Ink") as GameObject;
-		foreach( int dis in positionList)
+		GameObject inkPrefab = Resources.Load("Ink") as GameObject;
+		foreach( int positionIndex in positionList)
 		{
-			GameObject instance = Instantiate(yprefab) as GameObject;
+			GameObject instance = Instantiate(inkPrefab) as GameObject;
 			instance.transform.parent=m_targetParent.transform;
 			instance.transform.localScale=Vector3.one;
-			instance.transform.localPosition=m_InkPosition[dis];
+			instance.transform.localPosition=m_InkPosition[positionIndex];
 			
 			m_ListInks.Add(instance);
 		}

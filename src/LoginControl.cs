@@ -748,8 +748,8 @@ public class LoginControl : BaseControl
 					{
 						if(dict["tools"] != null)
 						{
-							List<System.Object> bullets = dict["tools"] as List<System.Object>;
-							foreach(System.Object obj in bullets)
+							List<System.Object> tools = dict["tools"] as List<System.Object>;
+							foreach(System.Object obj in tools)
 							{
 								ToolData data = new ToolData();
 								data.SetData(obj as IDictionary);

@@ -89,8 +89,8 @@ public class MissileLauncher : MonoBehaviour {
 		
 		// The sign of the cross product's z picks the rotation direction, since Vector3.Angle is
 		// always positive.
-		float temp = Vector3.Cross(Vector3.up, m_Direction).z;
-		MissileObject.transform.Rotate(new Vector3(0,0, temp>0? Vector3.Angle(Vector3.up,m_Direction):-Vector3.Angle(Vector3.up,m_Direction)));
+		float crossZ = Vector3.Cross(Vector3.up, m_Direction).z;
+		MissileObject.transform.Rotate(new Vector3(0,0, crossZ>0? Vector3.Angle(Vector3.up,m_Direction):-Vector3.Angle(Vector3.up,m_Direction)));
 		
 		m_RigidBody.velocity = speed;
 		

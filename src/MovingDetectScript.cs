@@ -18,14 +18,14 @@ public class MovingDetectScript : MonoBehaviour {
 		m_BoxCollider = GetComponent<BoxCollider>();
 		//get Detect size and position
 		Vector3 position = gameObject.transform.position;
-    	Vector3 bigSize = m_BoxCollider.bounds.size;
+    	Vector3 size = m_BoxCollider.bounds.size;
     	
     	m_GameController = GameObject.Find("GameController").GetComponent<GameController>();
     	m_TipController = GameObject.Find("GameController").GetComponent<TipsController>();
     	
     	// The rect is built once from the world position and bounds at Awake, so moving the object
     	// later does not move the detect area.
-    	m_DetectRect = new Rect( position.x-bigSize.x/2, position.y-bigSize.y/2, bigSize.x, bigSize.y );
+    	m_DetectRect = new Rect( position.x-size.x/2, position.y-size.y/2, size.x, size.y );
 	}
 
     void Update()

@@ -199,10 +199,10 @@ public class StateTrapped : PlayerController.PlayerState
 		m_bTrappedEnd = false;
 
 		// The effect prefab is looked up by the controller's TrapName; an unknown name throws.
-		GameObject temp_emitter = Object.Instantiate(DataManager.GetInstance().m_DictEffectObjects[m_PlayerController.TrapName]) as GameObject;
-		temp_emitter.transform.parent = m_PlayerController.gameObject.transform;
-		temp_emitter.transform.localScale = Vector3.one;
-		temp_emitter.transform.localPosition = Vector3.zero;
+		GameObject trapEffect = Object.Instantiate(DataManager.GetInstance().m_DictEffectObjects[m_PlayerController.TrapName]) as GameObject;
+		trapEffect.transform.parent = m_PlayerController.gameObject.transform;
+		trapEffect.transform.localScale = Vector3.one;
+		trapEffect.transform.localPosition = Vector3.zero;
 	}
 	
 	public override void AddEvent(PlayerController.PlayerFSM state)

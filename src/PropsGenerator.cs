@@ -56,15 +56,15 @@ public class PropsGenerator : MonoBehaviour
         if (DataManager.GetInstance().m_DictToolObjects.ContainsKey(key) && DataManager.GetInstance().m_DictToolObjects[key])
         {
             m_Sound.Play();
-            GameObject tools = GameObject.Instantiate(DataManager.GetInstance().m_DictToolObjects[key]) as GameObject;
+            GameObject prop = GameObject.Instantiate(DataManager.GetInstance().m_DictToolObjects[key]) as GameObject;
             // Initialized runs before the prop is parented and positioned, so it must not depend
             // on placement.
-            tools.SendMessage("Initialized", key);
-            tools.transform.parent = m_targetParent.transform;
-            tools.transform.localScale = Vector3.one;
-            tools.transform.localPosition = position;
-            tools.SendMessage("StartDropping", DropingSpeed);
-            m_PropsObjects.Add(tools);
+            prop.SendMessage("Initialized", key);
+            prop.transform.parent = m_targetParent.transform;
+            prop.transform.localScale = Vector3.one;
+            prop.transform.localPosition = position;
+            prop.SendMessage("StartDropping", DropingSpeed);
+            m_PropsObjects.Add(prop);
             // Props already destroyed elsewhere are pruned, so the list does not grow across the
             // round.
             m_PropsObjects.RemoveAll(item => item == null);

@@ -246,13 +246,13 @@ public class RankingManager : BaseControl {
     }
 
 	private void RemoveAllChildren() {
-		UIGrid table = ScrollViewGrid.GetComponent<UIGrid>();
+		UIGrid grid = ScrollViewGrid.GetComponent<UIGrid>();
 		// Destroy only takes effect at the end of the frame, so the children are also detached
 		// right away to keep Reposition from laying out the dying rows.
-		foreach (Transform child in table.transform) {
+		foreach (Transform child in grid.transform) {
 			Destroy(child.gameObject);            
 		}
-		table.transform.DetachChildren();
+		grid.transform.DetachChildren();
 	}
 
 	private void ShowResult() {

@@ -58,8 +58,8 @@ public class SocketConnect
 
 				// A false return means ten seconds passed without ConnectCallback setting the
 				// event. The caller then gets API_STATE_TIMEOUT.
-				bool bTimeOut = ConnectDone.WaitOne (TIME_OUT_MILLISEC, true);
-				if (bTimeOut == false) {
+				bool bSignaled = ConnectDone.WaitOne (TIME_OUT_MILLISEC, true);
+				if (bSignaled == false) {
 						Closed();
 					
 						if(DataManager.IsDebugMode)
@@ -155,8 +155,8 @@ public class SocketConnect
 
 						clientSocket.BeginSend (bytePost, 0, bytePost.Length, SocketFlags.None, new AsyncCallback (SendCallback), state);
 
-						bool bTimeOut = SendDone.WaitOne (TIME_OUT_MILLISEC, true);
-						if (bTimeOut == false) {
+						bool bSignaled = SendDone.WaitOne (TIME_OUT_MILLISEC, true);
+						if (bSignaled == false) {
 								Closed();
 					
 								if(DataManager.IsDebugMode)
@@ -202,8 +202,8 @@ public class SocketConnect
 						// so every chunk of the response ends up in it.
 						clientSocket.BeginReceive (state.buffer, 0, StateObject.BufferSize, SocketFlags.None, new AsyncCallback (ReceiveCallback), state);
                
-						bool bTimeOut = ReceiveDone.WaitOne (TIME_OUT_MILLISEC, true);
-						if (bTimeOut == false) {
+						bool bSignaled = ReceiveDone.WaitOne (TIME_OUT_MILLISEC, true);
+						if (bSignaled == false) {
 								Closed();
 					
 								if(DataManager.IsDebugMode)
@@ -272,15 +272,15 @@ public class SocketConnect
 								// query becomes the target.
 								if (strResult.Contains("302 Found"))
 								{
-										string[] strLocations = strResult.Split(new string[] {"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
-										foreach (string strLocation in strLocations)
+										string[] strLines = strResult.Split(new string[] {"\r\n"}, System.StringSplitOptions.RemoveEmptyEntries);
+										foreach (string strLine in strLines)
 										{
-												if (strLocation.Contains("Location:"))
+												if (strLine.Contains("Location:"))
 												{
 														// 9 is the length of "Location:". Any space after
 														// the colon is kept, and the Uri constructor has to
 														// accept it.
-														string strNextUrl = strLocation.Substring(9);
+														string strNextUrl = strLine.Substring(9);
 														Uri urlNext = new Uri(strNextUrl);
 														
 														string strAbsoluteUrl = urlNext.AbsoluteUri;

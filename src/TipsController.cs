@@ -200,9 +200,9 @@ public class TipsController : MonoBehaviour {
 			m_BlockingLayer.enabled = false;
 			m_OMIPlayer.SendMessage("PlayerResetState");
 			m_OMIPlayer.SendMessage("GameStart");
-			EnemyController ecom = m_EnemyObj.GetComponentInChildren<EnemyController>();
-			ecom.BulletTimeGap = 1.0f;
-			ecom.CreateBullet();
+			EnemyController enemy = m_EnemyObj.GetComponentInChildren<EnemyController>();
+			enemy.BulletTimeGap = 1.0f;
+			enemy.CreateBullet();
 		}
 		else if(m_eTipState==TIPSTATE.STATE3_TOOL1_DESP||
 			m_eTipState==TIPSTATE.STATE3_TOOL2_DESP||
@@ -509,9 +509,9 @@ public class TipsController : MonoBehaviour {
 		
 		// Uses m_TipObject even when the prefab lookup above fails, so a missing tool prefab
 		// throws here.
-		PropDetailInfo de = m_TipObject.GetComponent<PropDetailInfo>();
+		PropDetailInfo info = m_TipObject.GetComponent<PropDetailInfo>();
 		
-		de.SetDepth(10);
+		info.SetDepth(10);
 		
 		m_TipTeller.SetActive(false);
 		
@@ -615,9 +615,9 @@ public class TipsController : MonoBehaviour {
 	void Update()
 	{
 		// Touch input is read only while the blocking collider is disabled.
-		bool isOpened = !IsOpenBlockLayer();
+		bool isNotBlocking = !IsOpenBlockLayer();
 		
-		if(isOpened)
+		if(isNotBlocking)
 		{
 			if(Input.touchCount > 0)
 			{
