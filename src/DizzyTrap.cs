@@ -83,7 +83,7 @@ public class DizzyTrap : MonoBehaviour
         {
             // Advances the tween by the speed-up seconds as a fraction of its duration; the tween
             // finishing still calls TimesUpDisappear.
-            m_TimeTweenScale.tweenFactor += (SpeedUpTime * 1.0f / m_TimeTweenScale.duration);
+            m_TimeTweenScale.tweenFactor += (SpeedUpTime / m_TimeTweenScale.duration);
         }
         else
         {

@@ -194,7 +194,7 @@ public class EnemyController : MonoBehaviour
 		newObject.transform.localScale = Vector3.one;
 		newObject.transform.position = new Vector3 (transform.position.x, transform.position.y - 0.05f, transform.position.z);
 
-		BulletScript bulletInfo = newObject.GetComponent<BulletScript>() as BulletScript;
+		BulletScript bulletInfo = newObject.GetComponent<BulletScript>();
 		bulletInfo.BulletSpeed = BulletSpeed;
 		bulletInfo.BulletATK = ATKPoint;
 		

@@ -75,7 +75,7 @@ public class EnemyData
 		m_fATK = 0.1f;
 		m_iScore = 0;
 		m_fAtkInterval = 0f;
-		m_fBulletSpeed = -0f;
+		m_fBulletSpeed = 0f;
 		m_iShowAmount = 0;
 		m_fShowInterval = 0f;
 		m_fExistInterval = 0f;

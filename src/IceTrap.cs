@@ -116,7 +116,7 @@ public class IceTrap : MonoBehaviour {
 		{
 			// Converts seconds saved into tween progress, e.g. 1 second off a 5 second duration
 			// adds 0.2.
-			m_TimeTweenScale.tweenFactor += SpeedUpTime*1.0f/m_TimeTweenScale.duration;
+			m_TimeTweenScale.tweenFactor += SpeedUpTime/m_TimeTweenScale.duration;
 		}
 		else
 		{

@@ -38,7 +38,7 @@ public class InkTrap : MonoBehaviour {
 		int inkCount = Random.Range(3, 5);
 		List<int> positionList = new List<int>(){0,1,2,3,4};
 		
-		for(int i=0;i<(5-inkCount);i++)
+		for(int i=0;i<(m_InkPosition.Length-inkCount);i++)
 		{
 			// The upper bound is excluded here too, so the last remaining position is never
 			// removed.

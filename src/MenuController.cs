@@ -40,7 +40,6 @@ public class MenuController : BaseControl {
 		m_LoadingBar = GameObject.Find("LoadingBar");
         m_PanelView = GameObject.Find("Panel");
 		m_OptionBox = GameObject.Find("OptionBox");
-        return;
     }
 	
 	// Use this for initialization

@@ -67,7 +67,6 @@ public class MissileManager : MonoBehaviour {
     //Message from Collider 
     void GoLaunching(Vector3 touchPosition)
     {
-    	Vector3 target = touchPosition;
     	
     	//check is OK to launch or not
     	if( m_iMissileCount > 0 && !string.IsNullOrEmpty(m_strToolId) )
@@ -87,7 +86,7 @@ public class MissileManager : MonoBehaviour {
 				myMissileLauncher.transform.localPosition=Vector3.zero;
 				
 				//pass parameter to launcher
-				object[] passObject = {target, m_strToolId, m_fSpeed, m_fScope};
+				object[] passObject = {touchPosition, m_strToolId, m_fSpeed, m_fScope};
 				myMissileLauncher.SendMessage("SetUpLaunchingData", passObject);
 				
 				//deduct missile count

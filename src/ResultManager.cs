@@ -158,7 +158,6 @@ public class ResultManager : MonoBehaviour
 
 		m_ScoreSplitNum = new List<int>();
 		int num = GameController._TotalScore;
-		int idx = 0;
 
 		// Digits are stored least significant first, e.g. 305 gives [5,0,3]; a score of 0 gives an
 		// empty list.
@@ -168,7 +167,6 @@ public class ResultManager : MonoBehaviour
 			
 			m_ScoreSplitNum.Add(remainder);
 			num /= 10;
-			idx--;
 		}
 
 		m_ListNumbers = new List<GameObject>();

@@ -31,7 +31,6 @@ public class ResultObjectManager : MonoBehaviour {
 
 		List<int> countDigitList = new List<int>();
 		int num = count;
-		int idx = 0;
 
 		// Digits are collected least significant first; a count of 0 gives the one digit 0.
 		while(num != 0 || countDigitList.Count == 0)
@@ -40,7 +39,6 @@ public class ResultObjectManager : MonoBehaviour {
 
 			countDigitList.Add(remainder);
 			num /= 10;
-			idx--;
 		}
 
 		m_EnemyObj = Instantiate(DataManager.GetInstance().m_DictEnemyObjects[enemyId]) as GameObject;

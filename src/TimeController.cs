@@ -135,7 +135,7 @@ public class TimeController : MonoBehaviour
 		if(m_TimeTweenScale.tweenFactor > 0)
 		{
 			if(Mathf.CeilToInt(GameController._TotalGameTime*m_TimeTweenScale.tweenFactor + fTime) <= GameController._TotalGameTime)
-			m_TimeTweenScale.tweenFactor += fTime * 1.0f/GameController._TotalGameTime;
+			m_TimeTweenScale.tweenFactor += fTime/GameController._TotalGameTime;
 		}
 	}
 
@@ -165,7 +165,7 @@ public class TimeController : MonoBehaviour
 			}
 			else if(Mathf.CeilToInt(m_TimeTweenScale.tweenFactor * GameController._TotalGameTime) < GameController._TotalGameTime)
 			{
-				m_TimeTweenScale.tweenFactor -= time * 1.0f/GameController._TotalGameTime;
+				m_TimeTweenScale.tweenFactor -= time/GameController._TotalGameTime;
 			}
 		}
 	}

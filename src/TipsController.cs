@@ -229,7 +229,7 @@ public class TipsController : MonoBehaviour {
 		{
 			// Seven enemies fill every slot except 0, 3 and 7.
 			int[] posOrder = {1, 2, 4, 5, 6, 8, 9};
-			for(int i=0; i<7; i++)
+			for(int i=0; i<posOrder.Length; i++)
 			{
 				GameObject obj = Instantiate(DataManager.GetInstance().m_DictEnemyObjects["en001"]) as GameObject;
 				obj.transform.parent = m_targetParent.transform;
@@ -466,7 +466,7 @@ public class TipsController : MonoBehaviour {
 			{
 				m_TipHandAnims[7].enabled = true;
 			}
-			m_TipHand.transform.localPosition = m_OMIPlayer.transform.localPosition+new Vector3(50.0f,0.0f,0.0f);;
+			m_TipHand.transform.localPosition = m_OMIPlayer.transform.localPosition+new Vector3(50.0f,0.0f,0.0f);
 			m_TipHand.SetActive(true);
 		}
 		
