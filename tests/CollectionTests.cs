@@ -1,4 +1,4 @@
-// Issue 13: the collection screen: every alien with its collected flag, the share collected, the
+// The collection screen: every alien with its collected flag, the share collected, the
 // description, and NEW marks shown once.
 using System.Linq;
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Issue 9: the loading screen between the menu and the next scene, and the story of a first play.
+// The loading screen between the menu and the next scene, and the story of a first play.
 using System.Linq;
 using System.Text;
 using UnityEngine;

@@ -1,4 +1,4 @@
-// Issue 6: first start, asset check and guest login into the menu, and the rules it rests on.
+// First start, asset check and guest login into the menu, and the rules it rests on.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// Issue 8: the menu's options, the Facebook link and the way on to the story.
+// The menu's options, the Facebook link and the way on to the story.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;

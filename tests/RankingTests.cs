@@ -1,4 +1,4 @@
-// Issue 14: the ranking screen: personal, world and friends lists, medals, the own row, avatars.
+// The ranking screen: personal, world and friends lists, medals, the own row, avatars.
 using System.IO;
 using System.Linq;
 using System.Text.Json.Nodes;

@@ -1,4 +1,4 @@
-// Issue 12: the result screen after a round: the score counting up, the aliens killed in order
+// The result screen after a round: the score counting up, the aliens killed in order
 // with their counts, the new collection stop, and the way on.
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// Issue 7: a returning player logs in by itself; Facebook players go through the sign-in stand-in.
+// A returning player logs in by itself; Facebook players go through the sign-in stand-in.
 using System.Linq;
 using System.Text.Json.Nodes;
 using UnityEngine;

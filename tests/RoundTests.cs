@@ -1,4 +1,4 @@
-// Issue 11: a round from the countdown to the upload, pause, and the rules the round rests on.
+// A round from the countdown to the upload, pause, and the rules the round rests on.
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;

@@ -1,4 +1,4 @@
-// Issue 10: the tutorial from its first alien to its end, its skip button and the trap and prop
+// The tutorial from its first alien to its end, its skip button and the trap and prop
 // rules of tips mode.
 using System.Linq;
 using UnityEngine;
