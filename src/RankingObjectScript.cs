@@ -21,13 +21,13 @@ public class RankingObjectScript : MonoBehaviour {
 	// Use this for initialization
 	void InitializeUserData (object[] passObject) {
 
-		int myindex = (int)passObject[0];
+		int rowIndex = (int)passObject[0];
 		int ranking = (int)passObject[1];
-		int myscore = (int)passObject[2];
+		int score = (int)passObject[2];
 		
 		// Odd rows swap to Texture2 so rows alternate; even rows keep the texture set on the
 		// prefab.
-		if( 0 != myindex % 2 ) { BGTexture.mainTexture = Texture2; }
+		if( 0 != rowIndex % 2 ) { BGTexture.mainTexture = Texture2; }
 		
 		// Ranks 1 to 3 show a medal sprite and hide the number; a rank of 0 or below also lands
 		// here but keeps the prefab's sprite.
@@ -45,21 +45,21 @@ public class RankingObjectScript : MonoBehaviour {
 			RankingNumLabel.text = ranking.ToString();
 		}
 		
-		RankingScoreLabel.text = myscore.ToString();
+		RankingScoreLabel.text = score.ToString();
 	}
 	
 	void InitializeData(object[] passObject)
 	{
-		int		myindex = (int)passObject[0];
+		int		rowIndex = (int)passObject[0];
 		int		ranking = (int)passObject[1];
-		int		myscore = (int)passObject[2];
+		int		score = (int)passObject[2];
 		bool	isSelf = (bool)passObject[3];
 		string	nick = (string)passObject[4];
 		string	url = (string)passObject[5];
 		
 		// The player's own row takes TextureSelf instead of the alternating background.
 		if(isSelf) { BGTexture.mainTexture = TextureSelf; }
-		else if( 0 != myindex % 2 ) { BGTexture.mainTexture = Texture2; }
+		else if( 0 != rowIndex % 2 ) { BGTexture.mainTexture = Texture2; }
 		
 		// The player's own row always shows its number, even when placed in the top three.
 		if(ranking < 4 && false == isSelf)
@@ -76,7 +76,7 @@ public class RankingObjectScript : MonoBehaviour {
 			RankingNumLabel.text = ranking.ToString();
 		}
 		
-		RankingScoreLabel.text = myscore.ToString();
+		RankingScoreLabel.text = score.ToString();
 		
 		UserName.text = nick;
 		

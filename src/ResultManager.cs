@@ -239,8 +239,8 @@ public class ResultManager : MonoBehaviour
 	/// </summary>
 	void ScoreUpdate()
 	{
-		AudioSource PlayerAudio = ScoreLabel.GetComponent<AudioSource>();
-		PlayerAudio.PlayOneShot(ScoreUpdateAudioClip);
+		AudioSource sound = ScoreLabel.GetComponent<AudioSource>();
+		sound.PlayOneShot(ScoreUpdateAudioClip);
 
 		if(m_iScoreIdx < m_ScoreSplitNum.Count && m_iCountScore != m_ScoreSplitNum[m_iScoreIdx])
 		{
@@ -270,7 +270,7 @@ public class ResultManager : MonoBehaviour
 		}
 		else
 		{
-			PlayerAudio.Stop();
+			sound.Stop();
 
 			m_iResultEnemyId = 0;
 			if(DataManager.GetInstance().m_bIsNewHighScore)
@@ -340,8 +340,8 @@ public class ResultManager : MonoBehaviour
 	void ShowNewHighScore()
 	{
 		m_eShowState = SHOWSTATE.STATE_HIGH_SCORE;
-		AudioSource PlayerAudio = NewHighScore.GetComponent<AudioSource>();
-		PlayerAudio.Play();
+		AudioSource sound = NewHighScore.GetComponent<AudioSource>();
+		sound.Play();
 
 		UITexture CongratulationLabelTexture = NewHighScore.GetComponent<UITexture>();
 		TweenAlpha CongratulationLabelTweenAlpha = NewHighScore.GetComponent<TweenAlpha>();
@@ -420,10 +420,10 @@ public class ResultManager : MonoBehaviour
 	void ShowNewCollection()
 	{
 		string enemyId = DataManager.GetInstance().m_ListNewCollected.Find(item=>item.Equals(m_EnemyId[m_iResultEnemyId]));
-		AudioSource PlayerAudio = (AudioSource)NewCollection.GetComponent(typeof(AudioSource));
+		AudioSource sound = (AudioSource)NewCollection.GetComponent(typeof(AudioSource));
 		if(DataManager.GetInstance().m_DictEnemyData.ContainsKey(enemyId))
 		{
-			PlayerAudio.PlayOneShot(NewCollectionAudioClip);
+			sound.PlayOneShot(NewCollectionAudioClip);
 
 			EnemyData data = DataManager.GetInstance().m_DictEnemyData[enemyId];
 			m_NewEnemyObj = Instantiate(DataManager.GetInstance().m_DictEnemyObjects[enemyId]) as GameObject;
@@ -437,7 +437,7 @@ public class ResultManager : MonoBehaviour
 		}
 		else
 		{
-			PlayerAudio.Stop();
+			sound.Stop();
 			m_eShowState = SHOWSTATE.STATE_END;
 		}
 	}
